@@ -9,7 +9,7 @@ public class Juben : MonoBehaviour {
     private bool jubenstop = false;
     public float jubendelay;
     private int jubenid = 1;
-    private string url = "https://game.example/api/";
+    public string url = "https://game.example/api/";
     public UILabel nick;
     // Use this for initialization
     void Start() {

@@ -69,7 +69,62 @@ public partial class main : MonoBehaviour
     public AudioClip nextmp3;
     public AudioClip wajuemp3;
     public UILabel yinxiao;//音效
+    public List<JsonData> equipolist = new List<JsonData>();//装备表
+    public List<JsonData> foodolist = new List<JsonData>();//食物表
+    public List<JsonData> enemyolist = new List<JsonData>();//敌人表
+    public List<JsonData> zidanolist = new List<JsonData>();//子弹表
+    public List<JsonData> shenghuoolist = new List<JsonData>();//生活表
+    public List<JsonData> itemolist = new List<JsonData>();//素材表
+    public List<JsonData> mudidiolist = new List<JsonData>();//所在地表
+    public List<JsonData> jubenolist = new List<JsonData>();//剧本表
+    public List<JsonData> eventchoseolist = new List<JsonData>();//事件表
+    public List<JsonData> chengjiuolist = new List<JsonData>();//成就表
+    public List<JsonData> battleolist = new List<JsonData>();//战斗表
+    public List<JsonData> factoryolist = new List<JsonData>();//工厂表
+    public List<JsonData> itemlist, foodlist, equiplist, shenghuolist, battlelist, factorylist, zidanlist;//背包
+    public List<int> tujianlist;//图鉴
+    public List<bool> mainbtnlist;//主页面按钮开关
+    public initlist initlist = new initlist();
+    public int equippage = 1, foodpage = 1, shenghuoid = 1, battleid = 1, xishounum, duchangmoney;
+    public bool cantouch;
+    public string url = "https://game.example/api/";//服务器地址
     #endregion
+
+    public struct Mydata
+    {
+        public int dienum, nandu, jiasu, nowdie;
+    }
+
+    public struct Mypro
+    {
+        public int hp, bhp, day, act, bact, food, batk, bdef, soul, life, money, ehuibi, ebaoji, ehuixue,
+            ehuixin, efanji, ebaoshang, etaopao, efanshang, tansuo, chapter, jubenid, zidannum, rebomode,
+            gaojiwaikuangnum, touzi, zhutie, normalboxday, highboxday, distance, ehp, eact, eatk, edef, exixue,
+            atksplip, defsplip, slipatk, slipdef, satk, sdef, 卢浮宫, 圣彼得大教堂, 大昭寺, 大英博物馆, 撒哈拉沙漠,
+            北极冰狱;
+        public bool isxingdongli, gaojiwaikuangzige, rebolock, highboxzige;
+        public List<int> timeslip;
+        public string[] rebo;
+        public List<JsonData> status;
+    }
+
+    public struct Zhanjipro
+    {
+        public int atk, def, bhp, hp, huifu, hudun, baoji, baoshang, all, zhongshang, ganrao, zhiliao, yuanzhu, quanti;
+    }
+
+    public struct Enemypro
+    {
+        public string nick, skill, des, diaoluotype, diaoluo;
+        public int id, bhp, hp, batk, bdef, escape, diaonick, baoshang, efanshang, exixue, satk, sdef, baoji, huibi, zhuibi;
+        public List<JsonData> status;
+    }
+
+    public struct Equipadd
+    {
+        public int ehp, eact, eatk, edef, ebaoji, exixue, ehuixin, ehuixue, etaopao, efanshang, ehuibi, ebaoshang, efanji;
+        public bool isxingdongli;
+    }
 
     #region Mono生命周期
     void Start()
@@ -988,4 +1043,259 @@ public partial class main : MonoBehaviour
         this.uilist["装备面板"].SetActive(true);
         this.updateequip();
     }
+
+    #region 工具
+    //提示框 type 1 获得 0 警告
+    public void tips(string msg, int type = 0)
+    {
+        GameObject go = Instantiate(this.tipm, base.transform);
+        go.GetComponent<UILabel>().text = msg;
+        if (type == 1)
+        {
+            go.GetComponent<UILabel>().color = new Color32(120, 220, 90, 255);
+        }
+        else
+        {
+            go.GetComponent<UILabel>().color = new Color32(235, 90, 70, 255);
+        }
+        Destroy(go, 2f);
+    }
+
+    //金钱以分计
+    public string moneychange(int money)
+    {
+        int yuan = money / 100;
+        int jiao = money / 10 % 10;
+        int fen = money % 10;
+        string text = "";
+        if (yuan > 0)
+        {
+            text += yuan + "元";
+        }
+        if (jiao > 0)
+        {
+            text += jiao + "角";
+        }
+        if (fen > 0)
+        {
+            text += fen + "分";
+        }
+        if (text == "")
+        {
+            text = "0元";
+        }
+        return text;
+    }
+
+    public void playmusic(AudioClip clip)
+    {
+        if (PlayerPrefs.GetInt("yinxiao") == 0)
+        {
+            this.playaudio.PlayOneShot(clip);
+        }
+    }
+
+    //生活技能数值
+    int getlifenum(string id)
+    {
+        return this.getskillnum(id, this.shenghuoolist, this.shenghuolist);
+    }
+
+    //核心技能数值
+    int getcorenum(string id)
+    {
+        return this.getskillnum(id, this.battleolist, this.battlelist);
+    }
+
+    int getskillnum(string id, List<JsonData> olist, List<JsonData> list)
+    {
+        int lv = 0;
+        foreach (JsonData j in list)
+        {
+            if (j["id"].ToString() == id)
+            {
+                lv = int.Parse(j["lv"].ToString());
+            }
+        }
+        if (lv <= 0)
+        {
+            return 0;
+        }
+        foreach (JsonData j in olist)
+        {
+            if (j["id"].ToString() == id)
+            {
+                return int.Parse(j["num"].ToString()) + int.Parse(j["numadd"].ToString()) * (lv - 1);
+            }
+        }
+        return 0;
+    }
+
+    //难度修正
+    JsonData changenanduvalue2(int atk, int def, int hp)
+    {
+        float xs = 1f;
+        if (this.mydata.nandu == 2)
+        {
+            xs = 1.5f;
+        }
+        if (this.mydata.nandu >= 3)
+        {
+            xs = 2f;
+        }
+        JsonData jsonData = new JsonData();
+        jsonData["atk"] = Mathf.FloorToInt(atk * xs);
+        jsonData["def"] = Mathf.FloorToInt(def * xs);
+        jsonData["hp"] = Mathf.FloorToInt(hp * xs);
+        return jsonData;
+    }
+
+    //无尽每层加成
+    JsonData changenanduvalue()
+    {
+        int floor = 0;
+        if (this.mydata.nandu >= 4)
+        {
+            floor = PlayerPrefs.GetInt("wujinfloor") - 1;
+        }
+        JsonData jsonData = new JsonData();
+        jsonData["atk"] = floor * 2;
+        jsonData["def"] = floor;
+        jsonData["hp"] = floor * 20;
+        return jsonData;
+    }
+
+    long GetCurTime()
+    {
+        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    }
+
+    //成就进度
+    void savecj(string key, int add)
+    {
+        foreach (JsonData jd in this.chengjiuolist)
+        {
+            int num = int.Parse(jd["num"].ToString());
+            if ("cj" + jd["id"] == key && PlayerPrefs.GetInt(key) < num)
+            {
+                PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key) + add);
+                if (PlayerPrefs.GetInt(key) >= num)
+                {
+                    GameObject go = Instantiate(this.cjm, base.transform);
+                    go.GetComponent<UILabel>().text = "达成成就:" + jd["nick"];
+                    Destroy(go, 2f);
+                }
+            }
+        }
+    }
+    #endregion
+
+    #region 存档
+    public void savemydata()
+    {
+        ES3.Save<main.Mydata>("mydata", this.mydata, "全局资料");
+    }
+
+    public void savemypro(string file)
+    {
+        ES3.Save<main.Mypro>("mypro", this.mypro, file);
+    }
+
+    void savelist(string key, List<JsonData> list, string file)
+    {
+        List<string> strlist = new List<string>();
+        foreach (JsonData jsonData in list)
+        {
+            strlist.Add(jsonData.ToJson());
+        }
+        ES3.Save<List<string>>(key, strlist, file);
+    }
+
+    public void saveitem(string file)
+    {
+        this.savelist("itemlist", this.itemlist, file);
+    }
+
+    public void savefood(string file)
+    {
+        this.savelist("foodlist", this.foodlist, file);
+    }
+
+    public void saveequip(string file)
+    {
+        this.savelist("equiplist", this.equiplist, file);
+    }
+
+    public void saveshenghuo(string file)
+    {
+        this.savelist("shenghuolist", this.shenghuolist, file);
+    }
+
+    public void savebattle(string file)
+    {
+        this.savelist("battlelist", this.battlelist, file);
+    }
+
+    public void savefactory(string file)
+    {
+        this.savelist("factorylist", this.factorylist, file);
+    }
+
+    public void savezidan(string file)
+    {
+        this.savelist("zidanlist", this.zidanlist, file);
+    }
+
+    public void savetujian(string file)
+    {
+        ES3.Save<List<int>>("tujianlist", this.tujianlist, file);
+    }
+
+    public void savemybtn(string file)
+    {
+        ES3.Save<List<bool>>("mainbtnlist", this.mainbtnlist, file);
+    }
+
+    public void savezhanjihp(string file)
+    {
+        ES3.Save<int>("zhanjihp", this.zhanjipro.hp, file);
+    }
+
+    public void saveall(string file)
+    {
+        this.savemydata();
+        this.savemypro(file);
+        this.saveitem(file);
+        this.savefood(file);
+        this.saveequip(file);
+        this.saveshenghuo(file);
+        this.savebattle(file);
+        this.savefactory(file);
+        this.savezidan(file);
+        this.savetujian(file);
+        this.savemybtn(file);
+        this.savezhanjihp(file);
+    }
+
+    //备份
+    public void backup()
+    {
+        ES3.CopyFile("auto", "backup");
+    }
+
+    //读取备份
+    public void changeback()
+    {
+        ES3.CopyFile("backup", "auto");
+        this.uilist["剧本面板"].SetActive(false);
+        this.clickcontinue();
+    }
+
+    //通关
+    public void allclear()
+    {
+        PlayerPrefs.SetInt("clear", 1);
+        ES3.DeleteFile("auto");
+    }
+    #endregion
 }

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+// 选项的数据
+public class choseitem : MonoBehaviour
+{
+    public string type;
+    public string id;
+    public int num;
+}
