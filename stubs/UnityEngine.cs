@@ -336,9 +336,10 @@ namespace UnityEngine
             this.invocations.RemoveAll(i => i.name == methodName);
         }
 
+        // The engine's log, not the screen.
         public static void print(object message)
         {
-            Console.WriteLine(message);
+            Console.Error.WriteLine(message);
         }
 
         void step(Routine r)
@@ -372,8 +373,8 @@ namespace UnityEngine
         {
             foreach (Invocation i in this.invocations.ToList())
             {
-                // A repeating call that is due several times in one frame runs that many times.
-                while (this.invocations.Contains(i) && i.at <= Engine.time)
+                // A repeating call runs once a frame at most, even when its rate is shorter.
+                if (this.invocations.Contains(i) && i.at <= Engine.time)
                 {
                     if (i.rate < 0f)
                     {
@@ -381,7 +382,7 @@ namespace UnityEngine
                     }
                     else
                     {
-                        i.at += Math.Max(i.rate, 0.0001f);
+                        i.at = Math.Max(i.at + i.rate, Engine.time);
                     }
                     Engine.guard(() => this.call(i.name) == null);
                 }
@@ -744,10 +745,10 @@ namespace UnityEngine
 }
 
 // Namespaces that the scripts only import.
-namespace UnityEngine.UI { internal class placeholder { } }
-namespace UnityEngine.SceneManagement { internal class placeholder { } }
-namespace UnityEngine.Networking { internal class placeholder { } }
-namespace UnityEngine.Assertions { internal class placeholder { } }
-namespace UnityEngine.EventSystems { internal class placeholder { } }
-namespace UnityEngine.Events { internal class placeholder { } }
-namespace DG.Tweening { internal class placeholder { } }
+namespace UnityEngine.UI { internal class Imported { } }
+namespace UnityEngine.SceneManagement { internal class Imported { } }
+namespace UnityEngine.Networking { internal class Imported { } }
+namespace UnityEngine.Assertions { internal class Imported { } }
+namespace UnityEngine.EventSystems { internal class Imported { } }
+namespace UnityEngine.Events { internal class Imported { } }
+namespace DG.Tweening { internal class Imported { } }
