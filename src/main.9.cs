@@ -7,6 +7,124 @@ using UnityEngine;
 public partial class main : MonoBehaviour
 {
     /// <summary>
+    /// The enemies' turn: each living enemy in order takes the damage of its statuses, may use its
+    /// skill (30%), then attacks; after the last one the round ends.
+    /// </summary>
+    private IEnumerator enemyatk()
+    {
+        for (int i = 0; i < this.enemyprolist.Count; i++)
+        {
+            if (this.enemyprolist[i].hp <= 0)
+            {
+                continue;
+            }
+            this.nowenemypro = this.enemyprolist[i];
+            // 中毒 takes a tenth of bhp; 燃烧 and 冻伤 a tenth of bdef per layer, as on the player.
+            foreach (JsonData data in this.nowenemypro.status.ToArray())
+            {
+                string nick = data["nick"].ToString();
+                int hurt = -1;
+                if (nick == "中毒")
+                {
+                    hurt = Mathf.FloorToInt(this.nowenemypro.bhp / 10f);
+                }
+                if (nick == "燃烧" || nick == "冻伤")
+                {
+                    hurt = Mathf.FloorToInt(this.nowenemypro.bdef / 10f) * int.Parse(data["ceng"].ToString());
+                }
+                if (hurt >= 0)
+                {
+                    Instantiate(enemymsgm, uilist["战斗消息根"].transform).GetComponent<UILabel>().text = this.nowenemypro.nick + "受到" + nick + "伤害" + hurt;
+                    uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
+                    this.enemyhurt(hurt, this.nowenemypro, 0);
+                }
+            }
+            if (this.iswin())
+            {
+                Invoke("battlesuccess", 1f);
+                yield break;
+            }
+            Enemypro enemypro = this.enemyprolist[i];
+            if (enemypro.hp <= 0)
+            {
+                continue;
+            }
+            // 气灭 lowers the attack by 18% of batk while it lasts.
+            enemypro.satk = 0;
+            bool mabi = false;
+            foreach (JsonData data in enemypro.status)
+            {
+                if (data["nick"].ToString() == "气灭")
+                {
+                    enemypro.satk = -Mathf.FloorToInt(enemypro.batk * 0.18f);
+                }
+                if (data["nick"].ToString() == "麻痹" && UnityEngine.Random.Range(0, 2) == 0)
+                {
+                    mabi = true;
+                }
+            }
+            this.enemyprolist[i] = enemypro;
+            this.nowenemypro = enemypro;
+            if (mabi)
+            {
+                Instantiate(enemymsgm, uilist["战斗消息根"].transform).GetComponent<UILabel>().text = enemypro.nick + "麻痹了，不能动";
+                uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
+                yield return new WaitForSeconds(0.5f);
+                continue;
+            }
+            if (enemypro.skill != "无" && UnityEngine.Random.Range(0, 100) < 30)
+            {
+                var eh = Instantiate(enemymsgm, uilist["战斗消息根"].transform);
+                eh.GetComponent<UILabel>().text = enemypro.nick + "使用了" + enemypro.skill;
+                uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
+                if (enemypro.skill == "逃跑")
+                {
+                    this.taopao();
+                    yield break;
+                }
+                bool self = enemypro.skill == "圣盾" || enemypro.skill == "黑暗圣盾" || enemypro.skill == "石化";
+                List<JsonData> statuslist = self ? enemypro.status : this.mypro.status;
+                bool blocked = false;
+                // 免疫 (bullet 15) keeps off poison, 亢奋 (bullet 16) paralysis.
+                foreach (JsonData data in this.mypro.status)
+                {
+                    if (data["nick"].ToString() == "免疫" && (enemypro.skill == "中毒" || enemypro.skill == "猛毒"))
+                    {
+                        blocked = true;
+                    }
+                    if (data["nick"].ToString() == "亢奋" && enemypro.skill == "麻痹")
+                    {
+                        blocked = true;
+                    }
+                }
+                if (blocked)
+                {
+                    eh.GetComponent<UILabel>().text += ",但李四免疫了";
+                }
+                else
+                {
+                    JsonData status = statuslist.Find(data => data["nick"].ToString() == enemypro.skill);
+                    if (status == null)
+                    {
+                        status = new JsonData();
+                        status["nick"] = enemypro.skill;
+                        status["ceng"] = 0;
+                        statuslist.Add(status);
+                    }
+                    status["num"] = self ? 2 : 3;
+                    if (enemypro.skill == "燃烧")
+                    {
+                        status["ceng"] = int.Parse(status["ceng"].ToString()) + 1;
+                    }
+                }
+            }
+            this.normalatk(enemypro);
+            yield return new WaitForSeconds(0.5f);
+        }
+        this.turnend();
+    }
+
+    /// <summary>
     /// One enemy's basic attack on the player. If the escort craft is alive, in escort mode
     /// (rebomode 1) and not locked, the craft takes the whole hit and the dodge roll is skipped.
     /// Otherwise the player may dodge; on a hit the player takes damage, and equipment 23 may
