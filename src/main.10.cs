@@ -42,10 +42,10 @@ public partial class main : MonoBehaviour
     public void highboxadv()
     {
         playmusic(tapmap3);
-        if (Together.TGSDK.CouldShowAd("YOUR_AD_SCENE_ID") == true)
+        if (Together.TGSDK.CouldShowAd("YOUR_HIGHBOX_SCENE_ID") == true)
         {
 
-            Together.TGSDK.ShowAd("YOUR_AD_SCENE_ID");
+            Together.TGSDK.ShowAd("YOUR_HIGHBOX_SCENE_ID");
         }
         else
         {

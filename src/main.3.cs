@@ -823,14 +823,14 @@ public partial class main : MonoBehaviour
     }
 
     /// <summary>
-    /// Only asks TGSDK to show the ad. Any reward is handled elsewhere, and the entitlement checked
-    /// above is gaojiwaikuangzige.
+    /// Only asks TGSDK to show the ad. The reward is given in OnAdClose, and the entitlement
+    /// checked above is gaojiwaikuangzige.
     /// </summary>
     public void gaojiwakuanglookadv()
     {
-        if (Together.TGSDK.CouldShowAd("YOUR_AD_SCENE_ID"))
+        if (Together.TGSDK.CouldShowAd("YOUR_MINING_SCENE_ID"))
         {
-            Together.TGSDK.ShowAd("YOUR_AD_SCENE_ID");
+            Together.TGSDK.ShowAd("YOUR_MINING_SCENE_ID");
         }
         else
         {

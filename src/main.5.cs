@@ -298,17 +298,17 @@ public partial class main : MonoBehaviour
         }
         else if (go.GetComponentInParent<choseitem>().type == "广告")
         {
-            // If PlayerPrefs "adv" is 1, the offers refresh with no ad. Otherwise, a successful ad
-            // is expected to trigger the refresh elsewhere.
+            // If PlayerPrefs "adv" is 1, the offers refresh with no ad. Otherwise, a watched ad
+            // refreshes them in OnAdClose.
             if (PlayerPrefs.GetInt("adv") == 1)
             {
                 updatechoseitem();
             }
             else
             {
-                if (Together.TGSDK.CouldShowAd("YOUR_AD_SCENE_ID"))
+                if (Together.TGSDK.CouldShowAd("YOUR_CHOOSEITEM_SCENE_ID"))
                 {
-                    Together.TGSDK.ShowAd("YOUR_AD_SCENE_ID");
+                    Together.TGSDK.ShowAd("YOUR_CHOOSEITEM_SCENE_ID");
                 }
                 else
                 {
@@ -755,7 +755,7 @@ public partial class main : MonoBehaviour
                     tips("粗布+2", 1);
                     break;
                 case 2:
-                    additem(1, 2);
+                    additem(2, 2);
                     tips("铁片+2", 1);
                     break;
                 case 3:
@@ -789,7 +789,7 @@ public partial class main : MonoBehaviour
                     tips("粗布+2", 1);
                     break;
                 case 2:
-                    additem(1, 2);
+                    additem(2, 2);
                     tips("铁片+2", 1);
                     break;
                 case 3:
@@ -827,7 +827,7 @@ public partial class main : MonoBehaviour
                     tips("粗布+2", 1);
                     break;
                 case 2:
-                    additem(1, 2);
+                    additem(2, 2);
                     tips("铁片+2", 1);
                     break;
                 case 3:

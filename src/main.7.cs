@@ -931,9 +931,7 @@ public partial class main : MonoBehaviour
                             JsonData data = new JsonData();
                             data["nick"] = "烟雾";
                             data["num"] = 999;
-                            // The smoke entry is added to the player's statuses, while the
-                            // existence check looks at the enemy's.
-                            mypro.status.Add(data);
+                            enemya.status.Add(data);
                         }
                         Instantiate(enemymsgm, uilist["战斗消息根"].transform).GetComponent<UILabel>().text = enemya.nick + "命中率降低" + (10 + getcorenum("13")) + "%";
                     }

@@ -46,4 +46,25 @@ public class FightTests
             Assert.Equal(28, game.main.mypro.life);
         }
     }
+
+    [Fact]
+    public void SmokeMakesTheEnemyHitMiss()
+    {
+        using (Game game = new Game().newgame())
+        {
+            Random.InitState(5);
+            game.main.zidanlist.Add(JsonMapper.ToObject("{\"id\":19,\"num\":60}"));
+            game.main.mypro.zidannum = 19;
+            game.main.mypro.bhp = game.main.mypro.hp = 100000;
+            game.run("initenemy 31");
+            string log = "";
+            for (int i = 0; i < 40; i++)
+            {
+                log += game.run("attack", "shootup", "wait 3");
+            }
+            Assert.Contains("圣骑士命中率降低10%", log);
+            Assert.Contains("圣骑士攻击未命中", log);
+            Assert.DoesNotContain(game.main.mypro.status, s => s["nick"].ToString() == "烟雾");
+        }
+    }
 }

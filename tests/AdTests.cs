@@ -1,0 +1,22 @@
+using Xunit;
+
+public class AdTests
+{
+    [Fact]
+    public void WatchedAdsGiveTheHighBoxAndTheHighDig()
+    {
+        using (Game game = new Game().newgame())
+        {
+            string output = game.run("opencore", "highboxadv");
+            Assert.Contains("提示: 开始为期5天的制作", output);
+            Assert.Equal("制作中(5)", game.label("高级箱"));
+            int act = game.main.mypro.act;
+            game.run("openfactory", "gaojiwakuang");
+            Assert.True(game.shown("高级挖矿提示面板"));
+            game.run("gaojiwakuanglookadv", "wait 3");
+            Assert.False(game.shown("高级挖矿提示面板"));
+            Assert.Equal(act - 5, game.main.mypro.act);
+            Assert.Equal(1, game.main.mypro.gaojiwaikuangnum);
+        }
+    }
+}
