@@ -72,11 +72,17 @@ public class Scene
     {
         GameObject go = new GameObject(name);
         go.transform.parent = parent;
+        this.add(go, children);
+        return go;
+    }
+
+    // Children named by their index.
+    void add(GameObject go, int children)
+    {
         for (int i = 0; i < children; i++)
         {
             this.make(i.ToString(), go.transform);
         }
-        return go;
     }
 
     GameObject prefab(string name, int children, string label = "")
@@ -124,8 +130,7 @@ public class Scene
             close.GetComponent<UILabel>().text = "关闭";
             UIEventListener.Get(close).onClick = go => panel.SetActive(false);
         }
-        scene.make("", scene.named["装备道具根"].transform, 4);
-        scene.named["装备道具根"].transform.GetChild(0).gameObject.name = "0";
+        scene.add(scene.named["装备道具根"], 4);
         GameObject zhunxin = scene.make("准星", scene.named["瞄准"].transform, 4);
         zhunxin.transform.GetChild(1).GetComponent<UIWidget>().width = 10;
         scene.named["继续游戏"].SetActive(false);
@@ -161,7 +166,7 @@ public class Scene
         m.tipm = scene.prefab("tipm", 0);
         m.cjm = scene.prefab("cjm", 0);
         m.myphb = scene.named["我的排名"];
-        scene.make("", m.myphb.transform, 3);
+        scene.add(m.myphb, 3);
         m.mainbtn = Enumerable.Range(0, 9).Select(i => scene.make("按钮" + i, scene.named["主页"].transform)).ToArray();
         m.zhanjiitem = Enumerable.Range(0, 6).Select(i => scene.make("0", scene.named["机器人面板"].transform, 1)).ToArray();
         for (int i = 0; i < 6; i++)

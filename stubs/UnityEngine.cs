@@ -17,11 +17,10 @@ namespace UnityEngine
         public string name;
         internal bool destroyed;
 
+        // Deep-copies a GameObject tree with its components under parent.
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            GameObject go = original as GameObject ?? (original as Component).gameObject;
-            GameObject copy = go.clone(parent);
-            return original is GameObject ? copy as T : copy.GetComponent(original.GetType()) as T;
+            return (original as GameObject).clone(parent) as T;
         }
 
         public static void Destroy(Object obj, float t = 0f)
