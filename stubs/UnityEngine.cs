@@ -14,8 +14,14 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name;
+        string ownname;
         internal bool destroyed;
+
+        public virtual string name
+        {
+            get { return this.ownname; }
+            set { this.ownname = value; }
+        }
 
         // Deep-copies a GameObject tree with its components under parent.
         public static T Instantiate<T>(T original, Transform parent) where T : Object
@@ -199,6 +205,13 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return this.owner.transform; } }
+
+        // As in Unity, a component's name is its GameObject's.
+        public override string name
+        {
+            get { return this.owner.name; }
+            set { this.owner.name = value; }
+        }
 
         public T GetComponent<T>() where T : Component
         {
