@@ -4,11 +4,6 @@ using Xunit;
 
 public class EventTests
 {
-    static int count(Game game, int id)
-    {
-        return game.main.itemlist.Where(j => j["id"].ToString() == id.ToString()).Sum(j => int.Parse(j["num"].ToString()));
-    }
-
     // Digs until a dig breaks into the cave (one in twenty), sleeping when tired.
     static void dig(Game game)
     {
@@ -33,11 +28,11 @@ public class EventTests
             for (int visit = 0; visit < 40 && !tip.Contains("铁片+2"); visit++)
             {
                 EventTests.dig(game);
-                int iron = count(game, 2);
+                int iron = game.items(2);
                 tip = game.run("wait 3", "click 事件选项根/0/0");
                 if (tip.Contains("铁片+2"))
                 {
-                    Assert.Equal(iron + 2, count(game, 2));
+                    Assert.Equal(iron + 2, game.items(2));
                 }
                 game.run("closeevent");
             }
@@ -77,7 +72,7 @@ public class EventTests
             Assert.Contains("提示: 钢块不足", game.run("click 事件选项根/0/0"));
             game.main.additem(6, 1);
             Assert.Contains("提示: 又失败了。。", game.run("click 事件选项根/0/0"));
-            Assert.Equal(0, count(game, 5) + count(game, 6));
+            Assert.Equal(0, game.items(5) + game.items(6));
             Assert.Equal(1, ES3.Load<main.Mypro>("mypro", "auto").zhutie);
             meet(game, 222, "狐哈哈在卖影妹纪念品:");
             Assert.Contains("提示: 影妹之证不足,拥有*0", game.run("click 事件选项根/0/0"));

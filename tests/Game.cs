@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -37,6 +39,22 @@ public class Game : IDisposable
     public string label(string path)
     {
         return this.shell.scene.find(path).GetComponent<UILabel>().text;
+    }
+
+    public float bar(string path)
+    {
+        return this.shell.scene.find(path).GetComponent<UIProgressBar>().value;
+    }
+
+    // How many of an id a stock list holds.
+    public static int count(List<JsonData> list, int id)
+    {
+        return list.Where(j => j["id"].ToString() == id.ToString()).Sum(j => int.Parse(j["num"].ToString()));
+    }
+
+    public int items(int id)
+    {
+        return Game.count(this.main.itemlist, id);
     }
 
     public bool shown(string path)

@@ -7,11 +7,6 @@ using Xunit;
 
 public class GiftCodeTests
 {
-    static int count(Game game, int id)
-    {
-        return game.main.itemlist.Where(j => j["id"].ToString() == id.ToString()).Sum(j => int.Parse(j["num"].ToString()));
-    }
-
     [Fact]
     public void GiftCodeGivesItsPackOnce()
     {
@@ -19,14 +14,14 @@ public class GiftCodeTests
         {
             Assert.Contains("打开 礼包面板", game.run("openlibao"));
             Assert.Contains("提示: 礼包码为空", game.run("sendjihuoma"));
-            int iron = count(game, 2), stone = count(game, 7);
+            int iron = game.items(2), stone = game.items(7);
             Assert.Contains("提示: 获得铁片*20，回避石*1", game.run("type 礼包码 tplb-1", "sendjihuoma", "wait 1"));
-            Assert.Equal(iron + 20, count(game, 2));
-            Assert.Equal(stone + 1, count(game, 7));
+            Assert.Equal(iron + 20, game.items(2));
+            Assert.Equal(stone + 1, game.items(7));
             Assert.Contains("{\"id\":2,\"num\":" + (iron + 20) + "}", ES3.Load<List<string>>("itemlist", "auto"));
             // A used code is a wrong code: the server answers result 1 and nothing is given.
             Assert.DoesNotContain("获得", game.run("sendjihuoma", "wait 1"));
-            Assert.Equal(iron + 20, count(game, 2));
+            Assert.Equal(iron + 20, game.items(2));
         }
     }
 
@@ -37,9 +32,9 @@ public class GiftCodeTests
         using (Game game = new Game(codes: codes).newgame())
         {
             game.main.mydata.nandu = 2;
-            int iron = count(game, 2);
+            int iron = game.items(2);
             Assert.Contains("提示: 非简单模式下无法使用素材礼包", game.run("openlibao", "type 礼包码 tplb-1", "sendjihuoma", "wait 1"));
-            Assert.Equal(iron, count(game, 2));
+            Assert.Equal(iron, game.items(2));
             Assert.Contains("提示: 开启单局双倍", game.run("type 礼包码 sblb-1", "sendjihuoma", "wait 1"));
             Assert.Equal(1, PlayerPrefs.GetInt("sblb"));
             game.main.mydata.nandu = 4;
@@ -111,11 +106,6 @@ public class LeaderboardTests
 
 public class AchievementTests
 {
-    static float bar(Game game, string path)
-    {
-        return game.shell.scene.find(path).GetComponent<UISlider>().value;
-    }
-
     [Fact]
     public void RichDiggerEarnsAnAchievementOnce()
     {
@@ -130,10 +120,10 @@ public class AchievementTests
             Assert.Equal(2, PlayerPrefs.GetInt("cj10"));
             Assert.Contains("打开 成就面板", game.run("openchengjiu"));
             Assert.Equal("小富翁", game.label("成就根/3/0"));
-            Assert.Equal(1f, bar(game, "成就根/3/3"));
+            Assert.Equal(1f, game.bar("成就根/3/3"));
             Assert.Equal("挖矿100次", game.label("成就根/9/1"));
             Assert.Equal("成就点:200", game.label("成就根/9/2"));
-            Assert.Equal(0.02f, bar(game, "成就根/9/3"));
+            Assert.Equal(0.02f, game.bar("成就根/9/3"));
             Assert.Equal("成就之路:100/2800", game.label("成就总数"));
             Assert.Equal("新手上路", game.label("称号"));
             Assert.Contains("关闭 成就面板", game.run("closechengjiu"));

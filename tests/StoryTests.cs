@@ -11,11 +11,6 @@ public class StoryTests
         return game.shell.scene.find(path).transform.childCount;
     }
 
-    static int item(Game game, int id)
-    {
-        return game.main.itemlist.Where(j => j["id"].ToString() == id.ToString()).Sum(j => int.Parse(j["num"].ToString()));
-    }
-
     // Opens a story from the table and lets it run to its last line.
     static string open(Game game, int id)
     {
@@ -100,11 +95,11 @@ public class StoryTests
         {
             StoryTests.open(game, 13);
             Assert.Contains("提示: 获得【回避石】*1", game.run("click 剧本选项根/0/0"));
-            Assert.Equal(1, item(game, 7));
+            Assert.Equal(1, game.items(7));
             Assert.Equal("“我就是个送外卖的。”", game.label("剧本面板根/0"));
             StoryTests.open(game, 13);
             Assert.Contains("提示: 获得【幸运石】*1", game.run("click 剧本选项根/1/0"));
-            Assert.Equal(1, item(game, 8));
+            Assert.Equal(1, game.items(8));
             Assert.Equal(15, game.main.mypro.jubenid);
             game.main.mypro.hp = 10;
             StoryTests.open(game, 30);

@@ -6,16 +6,6 @@ using Xunit;
 
 public class WorldTests
 {
-    static int count(List<JsonData> list, int id)
-    {
-        return list.Where(j => j["id"].ToString() == id.ToString()).Sum(j => int.Parse(j["num"].ToString()));
-    }
-
-    static float bar(Game game, string name)
-    {
-        return game.shell.scene.find(name).GetComponent<UIProgressBar>().value;
-    }
-
     [Fact]
     public void MovingOnCostsActAndAMeterAndDrops()
     {
@@ -27,7 +17,7 @@ public class WorldTests
             Assert.Equal("距离:39m", game.label("距离"));
             Assert.Equal("可探索次数:23", game.label("探索"));
             Assert.Equal("获得【粗布】*2", game.label("主页展现"));
-            Assert.Equal(2, count(game.main.itemlist, 1));
+            Assert.Equal(2, Game.count(game.main.itemlist, 1));
             Assert.Equal(39, ES3.Load<main.Mypro>("mypro", "auto").distance);
             game.main.mypro.act = 4;
             Assert.Contains("提示: 行动力不足", game.run("showeventitem"));
@@ -43,7 +33,7 @@ public class WorldTests
             Random.InitState(1);
             game.main.mypro.distance = 18;
             Assert.Contains("提示: 简单模式赠送3只烤鸡", game.run("showeventitem"));
-            Assert.Equal(3, count(game.main.foodlist, 2));
+            Assert.Equal(3, Game.count(game.main.foodlist, 2));
             game.main.mypro.jubenid = 3;
             game.main.mypro.distance = 1;
             game.run("showeventitem", "wait 5");
@@ -86,7 +76,7 @@ public class WorldTests
             Assert.Equal("行动力:25/30", game.label("行动力"));
             Assert.Equal("可探索次数:19", game.label("探索"));
             Assert.Equal("获得【粗布】*1", game.label("主页展现"));
-            Assert.Equal(1, count(ES3.Load<List<string>>("itemlist", "auto").Select(JsonMapper.ToObject).ToList(), 1));
+            Assert.Equal(1, Game.count(ES3.Load<List<string>>("itemlist", "auto").Select(JsonMapper.ToObject).ToList(), 1));
             Assert.Equal(19, ES3.Load<main.Mypro>("mypro", "auto").tansuo);
             game.main.mypro.act = 4;
             Assert.Contains("提示: 行动力不足", game.run("tansuo"));
@@ -160,14 +150,14 @@ public class WorldTests
             Assert.Equal("机炮lv4", game.label("进阶根/0/0"));
             Assert.Equal("耀石:1", game.label("shengchanitem/1"));
             Assert.Contains("提示: 材料不足", game.run("click 进阶根/0/3"));
-            Assert.Equal(12, count(game.main.itemlist, 25));
+            Assert.Equal(12, Game.count(game.main.itemlist, 25));
             game.main.additem(26, 1);
             game.run("click 进阶根/0/3");
             Assert.Equal("最高级", game.label("进阶根/0/1"));
             Assert.Equal("战机攻击+120", game.label("进阶根/0/2"));
             Assert.Equal("辉石:2", game.label("shengchanitem/2"));
             Assert.Contains("提示: 已升到最高", game.run("click 进阶根/0/3"));
-            Assert.Equal(2, count(game.main.itemlist, 25));
+            Assert.Equal(2, Game.count(game.main.itemlist, 25));
             Assert.Contains("\"lv\":5", ES3.Load<List<string>>("factorylist", "auto").Single());
         }
     }
@@ -180,14 +170,14 @@ public class WorldTests
             Random.InitState(1);
             game.run("openfactory", "normalwakuang", "wait 0.5");
             Assert.Equal("行动力:25/30", game.label("行动力"));
-            Assert.InRange(bar(game, "普通挖矿"), 0.3f, 0.6f);
-            Assert.Equal(0, count(game.main.itemlist, 24));
+            Assert.InRange(game.bar("普通挖矿"), 0.3f, 0.6f);
+            Assert.Equal(0, Game.count(game.main.itemlist, 24));
             string output = game.run("normalwakuang", "wait 1");
             Assert.Equal("行动力:25/30", game.label("行动力"));
-            Assert.Equal(0f, bar(game, "普通挖矿"));
+            Assert.Equal(0f, game.bar("普通挖矿"));
             Assert.Contains("提示: 获得耀石2 ", output);
             Assert.Equal("耀石:2", game.label("shengchanitem/1"));
-            Assert.Equal(2, count(ES3.Load<List<string>>("itemlist", "auto").Select(JsonMapper.ToObject).ToList(), 24));
+            Assert.Equal(2, Game.count(ES3.Load<List<string>>("itemlist", "auto").Select(JsonMapper.ToObject).ToList(), 24));
             game.main.mypro.act = 4;
             Assert.Contains("提示: 行动力不足", game.run("normalwakuang"));
         }
@@ -205,7 +195,7 @@ public class WorldTests
             PlayerPrefs.SetInt("adv", 1);
             game.run("click 高级挖矿提示面板/关闭", "gaojiwakuang", "wait 1");
             Assert.Equal("行动力:25/30", game.label("行动力"));
-            Assert.InRange(bar(game, "高级挖矿"), 0.3f, 0.6f);
+            Assert.InRange(game.bar("高级挖矿"), 0.3f, 0.6f);
             string output = game.run("wait 2");
             Assert.Contains("提示: 获得铠石2 耀石1 辉石1 灵石2 ", output);
             Assert.Equal("灵石:2", game.label("shengchanitem/3"));
@@ -213,7 +203,7 @@ public class WorldTests
             game.main.mypro.gaojiwaikuangnum = 0;
             game.main.mypro.act = 4;
             Assert.Contains("提示: 行动力不足", game.run("gaojiwakuang"));
-            Assert.Equal(0f, bar(game, "高级挖矿"));
+            Assert.Equal(0f, game.bar("高级挖矿"));
         }
     }
 }
