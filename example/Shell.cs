@@ -93,7 +93,7 @@ public class Shell
             {
                 continue;
             }
-            object[] values = method.GetParameters().Select(p => p.Position > 0 ? p.DefaultValue : this.convert(p.ParameterType, arg)).ToArray();
+            object[] values = method.GetParameters().Select(p => p.Position > 0 ? (p.HasDefaultValue ? p.DefaultValue : null) : this.convert(p.ParameterType, arg)).ToArray();
             method.Invoke(target, values);
             return;
         }

@@ -1296,6 +1296,7 @@ public partial class main : MonoBehaviour
     {
         PlayerPrefs.SetInt("clear", 1);
         ES3.DeleteFile("auto");
+        this.updatehome();
     }
     #endregion
 }

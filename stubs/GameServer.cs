@@ -123,6 +123,7 @@ public class GameServer : IDisposable
                 if (!this.codes.TryGetValue(form["ma"], out type))
                 {
                     answer["result"] = "1";
+                    answer["type"] = "";
                     break;
                 }
                 this.codes.Remove(form["ma"]);

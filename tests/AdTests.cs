@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class AdTests
@@ -17,6 +18,12 @@ public class AdTests
             Assert.False(game.shown("高级挖矿提示面板"));
             Assert.Equal(act - 5, game.main.mypro.act);
             Assert.Equal(1, game.main.mypro.gaojiwaikuangnum);
+            // A tapped ad gives the same, through the SDK's click callback.
+            Assert.Contains("提示: 开始为期5天的制作", game.run("OnAdClick YOUR_HIGHBOX_SCENE_ID"));
+            Assert.Equal(1, PlayerPrefs.GetInt("highboxzige"));
+            game.run("OnAdClick YOUR_MINING_SCENE_ID", "wait 3");
+            Assert.Equal(act - 10, game.main.mypro.act);
+            Assert.Equal(2, game.main.mypro.gaojiwaikuangnum);
         }
     }
 }

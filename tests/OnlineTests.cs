@@ -20,7 +20,7 @@ public class GiftCodeTests
             Assert.Equal(stone + 1, game.items(7));
             Assert.Contains("{\"id\":2,\"num\":" + (iron + 20) + "}", ES3.Load<List<string>>("itemlist", "auto"));
             // A used code is a wrong code: the server answers result 1 and nothing is given.
-            Assert.DoesNotContain("获得", game.run("sendjihuoma", "wait 1"));
+            Assert.Contains("提示: 无此码", game.run("sendjihuoma", "wait 1"));
             Assert.Equal(iron + 20, game.items(2));
         }
     }

@@ -76,14 +76,21 @@ public class StoryTests
         }
         foreach (int ending in new[] { 43, 46 })
         {
-            using (Game game = new Game().newgame())
+            string data;
+            using (Game first = new Game().newgame())
             {
+                data = first.data;
+            }
+            using (Game game = new Game(data))
+            {
+                game.run("clickcontinue");
                 StoryTests.open(game, ending);
                 string output = game.run("closejuben");
                 Assert.Contains("打开 首页", output);
                 Assert.Contains("关闭 主页", output);
                 Assert.False(ES3.FileExists("auto"));
                 Assert.Equal(1, PlayerPrefs.GetInt("clear"));
+                Assert.False(game.shown("继续游戏"));
             }
         }
     }
