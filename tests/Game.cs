@@ -52,6 +52,12 @@ public class Game : IDisposable
         return list.Where(j => j["id"].ToString() == id.ToString()).Sum(j => int.Parse(j["num"].ToString()));
     }
 
+    // A stock list as the autosave holds it.
+    public static List<JsonData> saved(string key)
+    {
+        return ES3.Load<List<string>>(key, "auto").Select(JsonMapper.ToObject).ToList();
+    }
+
     public int items(int id)
     {
         return Game.count(this.main.itemlist, id);

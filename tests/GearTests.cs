@@ -18,7 +18,7 @@ public class GearTests
 
     static int saved(string file, int id, string key)
     {
-        return GearTests.num(ES3.Load<List<string>>(file, "auto").Select(JsonMapper.ToObject).ToList(), id, key);
+        return GearTests.num(Game.saved(file), id, key);
     }
 
     [Fact]

@@ -76,7 +76,7 @@ public class WorldTests
             Assert.Equal("行动力:25/30", game.label("行动力"));
             Assert.Equal("可探索次数:19", game.label("探索"));
             Assert.Equal("获得【粗布】*1", game.label("主页展现"));
-            Assert.Equal(1, Game.count(ES3.Load<List<string>>("itemlist", "auto").Select(JsonMapper.ToObject).ToList(), 1));
+            Assert.Equal(1, Game.count(Game.saved("itemlist"), 1));
             Assert.Equal(19, ES3.Load<main.Mypro>("mypro", "auto").tansuo);
             game.main.mypro.act = 4;
             Assert.Contains("提示: 行动力不足", game.run("tansuo"));
@@ -177,7 +177,7 @@ public class WorldTests
             Assert.Equal(0f, game.bar("普通挖矿"));
             Assert.Contains("提示: 获得耀石2 ", output);
             Assert.Equal("耀石:2", game.label("shengchanitem/1"));
-            Assert.Equal(2, Game.count(ES3.Load<List<string>>("itemlist", "auto").Select(JsonMapper.ToObject).ToList(), 24));
+            Assert.Equal(2, Game.count(Game.saved("itemlist"), 24));
             game.main.mypro.act = 4;
             Assert.Contains("提示: 行动力不足", game.run("normalwakuang"));
         }
