@@ -533,7 +533,7 @@ public partial class main : MonoBehaviour
     {
         List<int> type = new List<int>();
         List<int> num = new List<int>();
-        //重复项位置
+        //不与其他牌重复的单张位置
         pos = new List<int>();
 
 
@@ -568,9 +568,10 @@ public partial class main : MonoBehaviour
             }
         }
 
+        // Ace, ten, jack, queen, king: a Royal Flush in one suit, else an ace-high Straight.
         if (num[0] == 0 && num[1] == 9 && num[2] == 10 && num[3] == 11 && num[4] == 12)
         {
-            return "Royal Flush";
+            return Flush == true ? "Royal Flush" : "Straight";
         }
 
         for (int i = 1; i < num.Count; i++)
@@ -604,6 +605,14 @@ public partial class main : MonoBehaviour
             else
             {
                 diff++;
+            }
+        }
+        // pos holds the hand positions of the cards that match no other card; the dealer swaps
+        // these in changecard.
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (num.IndexOf(list[i].GetComponent<pai>().Num) == num.LastIndexOf(list[i].GetComponent<pai>().Num))
+            {
                 pos.Add(i);
             }
         }

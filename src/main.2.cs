@@ -1093,14 +1093,13 @@ public partial class main : MonoBehaviour
                     }
                 }
 
-                // A first spend records level 0 with 1 point, even when the extra point was
-                // granted or the cost is already met.
+                // A first spend records the level and points worked out above.
                 if (!isglod)
                 {
                     JsonData jsonData = new JsonData();
                     jsonData["id"] = shenghuoid;
-                    jsonData["lv"] = 0;
-                    jsonData["soul"] = 1;
+                    jsonData["lv"] = lv;
+                    jsonData["soul"] = soulnum;
                     shenghuolist.Add(jsonData);
                 }
 

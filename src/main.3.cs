@@ -143,14 +143,14 @@ public partial class main : MonoBehaviour
                                 flag2 = true;
                             }
                         }
-                        // When no entry matched, a new one is added holding lv 0 and one core of
-                        // progress.
+                        // When no entry matched, a new one is added holding the level and
+                        // progress worked out above.
                         if (!flag2)
                         {
                             JsonData jsonData = new JsonData();
                             jsonData["id"] = this.battleid;
-                            jsonData["lv"] = 0;
-                            jsonData["soul"] = 1;
+                            jsonData["lv"] = num3;
+                            jsonData["soul"] = num2;
                             this.battlelist.Add(jsonData);
                         }
 

@@ -287,6 +287,10 @@ public partial class main : MonoBehaviour
 					{
 						temp.transform.GetChild(1).GetComponent<UILabel>().color = new Color32(178, 178, 178, 255);
 					}
+					else
+					{
+						temp.transform.GetChild(1).GetComponent<UILabel>().color = shopm.transform.GetChild(1).GetComponent<UILabel>().color;
+					}
 					temp.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + num2;
 				}
 			}
@@ -311,6 +315,10 @@ public partial class main : MonoBehaviour
 					if (num2 == 0)
 					{
 						temp.transform.GetChild(1).GetComponent<UILabel>().color = new Color32(178, 178, 178, 255);
+					}
+					else
+					{
+						temp.transform.GetChild(1).GetComponent<UILabel>().color = shopm.transform.GetChild(1).GetComponent<UILabel>().color;
 					}
 					temp.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + num2;
 				}
@@ -940,14 +948,15 @@ public partial class main : MonoBehaviour
 			if (jd["id"].ToString() == eventid.ToString())
 			{
 				//输出选项
+				string des = jd["des"].ToString();
 				if (eventid == 6)
 				{
 					// The shown amount is 50–99 coins times the chapter, replacing the "50元" text
-					// in the loaded entry.
+					// in this visit's copy; the loaded entry keeps "50元" for the next visit.
 					dianluomoney = UnityEngine.Random.Range(50, 100) * mypro.chapter;
-					jd["des"]=jd["des"].ToString().Replace("50元",moneychange(dianluomoney));
+					des = des.Replace("50元",moneychange(dianluomoney));
 				}
-				jblist = jd["des"].ToString().Split('&');
+				jblist = des.Split('&');
 			}
 		}
 		StartCoroutine("nextdayxc", jblist);

@@ -124,7 +124,7 @@ public partial class main : MonoBehaviour
                 {
                     if (item["id"].ToString() == zidanid.ToString())
                     {
-                        zidanname = "交换" + "【" + item["nick"].ToString() + "】*1";
+                        zidanname = "交换" + "【" + item["nick"].ToString() + "】*" + zidanneedNum;
                     }
                 }
                 createeventchose(zidanname, "子弹交换", zidanid.ToString(), zidanneedNum);

@@ -395,9 +395,8 @@ public partial class main : MonoBehaviour
                         has = true;
                     }
                 }
-                // Iterates forward while removing, so a paralysis entry right after a removed one
-                // is skipped this time.
-                for (int i = 0; i < mypro.status.Count; i++)
+                // Iterates backwards so that RemoveAt does not skip the next paralysis entry.
+                for (int i = mypro.status.Count - 1; i >= 0; i--)
                 {
                     if (mypro.status[i]["nick"].ToString() == "麻痹")
                     {
@@ -509,27 +508,28 @@ public partial class main : MonoBehaviour
                         defense -= Mathf.FloorToInt(defense * (jiangdi / 100f));
                     }
                 }
-                // hurt2 is not reset between targets, so this buff and the crit below compound on
-                // each later target in the same shot.
+                // Each target starts from the same hurt2, so this buff and the crit below apply
+                // once per target and do not compound.
+                int hurt3 = hurt2;
                 foreach (JsonData data in mypro.status)
                 {
                     if (data["nick"].ToString() == "攻击强化")
                     {
-                        hurt2 += Mathf.FloorToInt((10 + getcorenum("7")) / 100f * hurt2);
+                        hurt3 += Mathf.FloorToInt((10 + getcorenum("7")) / 100f * hurt3);
                     }
                 }
                 int enemybaoji = mypro.ebaoji;
                 bool baoji = false;
-                // Range(0,101) <= ebaoji means ebaoji 0 still crits 1 time in 101. This roll is
-                // separate from the type 2 critical.
-                if (Random.Range(0, 101) <= enemybaoji)
+                // Range(0,100) < ebaoji is an ebaoji percent chance, so ebaoji 0 never crits. This
+                // roll is separate from the type 2 critical.
+                if (Random.Range(0, 100) < enemybaoji)
                 {
                     baoji = true;
                     // Crit multiplier is 1.5 plus ebaoshang%. Example: 400 with ebaoshang 30 gives
                     // floor(720) = 720.
-                    hurt2 = Mathf.FloorToInt(hurt2 * (1.5f + mypro.ebaoshang / 100f));
+                    hurt3 = Mathf.FloorToInt(hurt3 * (1.5f + mypro.ebaoshang / 100f));
                 }
-                int realhurt = hurt2 - defense;
+                int realhurt = hurt3 - defense;
                 // Core 8 gives +75% on round 1. It is applied before the clamp to 0, so negative
                 // values stay negative.
                 if (getcorenum("8") > 0)
@@ -976,7 +976,7 @@ public partial class main : MonoBehaviour
                         bool yuanzhubaoji = false;
                         // The support crit multiplies by baoshang/100 alone, so a baoshang under
                         // 100 lowers the damage.
-                        if (Random.Range(0, 100) <= zhanjipro.baoji)
+                        if (Random.Range(0, 100) < zhanjipro.baoji)
                         {
                             yuanzhubaoji = true;
                             yuanzhuhurt = Mathf.FloorToInt(yuanzhuhurt * (zhanjipro.baoshang / 100f));

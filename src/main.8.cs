@@ -113,9 +113,8 @@ public partial class main : MonoBehaviour
                     damage = Mathf.FloorToInt((float)damage * (1f + (float)this.zhanjipro.zhongshang / 100f));
                 }
                 bool isCrit = false;
-                // This uses <= where dodge uses <, so baoji=0 still crits on a roll of 0, a 1%
-                // chance.
-                if (Random.Range(0, 100) <= this.zhanjipro.baoji)
+                // Like dodge, this uses <, so baoji is the exact crit percent.
+                if (Random.Range(0, 100) < this.zhanjipro.baoji)
                 {
                     isCrit = true;
                     // baoshang is the total crit multiplier in percent, not a bonus. Example: 150
@@ -227,7 +226,7 @@ public partial class main : MonoBehaviour
                         missileDamage = Mathf.FloorToInt((float)missileDamage * (1f + (float)this.zhanjipro.zhongshang / 100f));
                     }
                     bool missileCrit = false;
-                    if (Random.Range(0, 100) <= this.zhanjipro.baoji)
+                    if (Random.Range(0, 100) < this.zhanjipro.baoji)
                     {
                         missileCrit = true;
                         missileDamage = Mathf.FloorToInt((float)missileDamage * ((float)this.zhanjipro.baoshang / 100f));

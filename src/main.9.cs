@@ -564,9 +564,13 @@ public partial class main : MonoBehaviour
                 Enemypro enemypro = default(Enemypro);
                 enemypro = this.enemyprolist[i];
                 enemypro.hp -= num;
+                // Enemy i's copy is written back before the death effects below, which may change
+                // the leader at index 0, so a leader's own death does not undo them.
+                this.enemyprolist[i] = enemypro;
                 if (enemypro.hp <= 0)
                 {
                     enemypro.hp = 0;
+                    this.enemyprolist[i] = enemypro;
                     UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                         enemypro.nick + "倒下了";
                     this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
@@ -625,9 +629,6 @@ public partial class main : MonoBehaviour
                         }
                     }
                 }
-                // This writes back enemy i's copy. If i is 0 and a leader buff above was applied
-                // to index 0, the buff is overwritten by this older copy.
-                this.enemyprolist[i] = enemypro;
             }
         }
         this.updatebattlemsg();

@@ -156,7 +156,7 @@ public partial class main : MonoBehaviour
     public void OnAdClose(string scene, string name, bool award)
     {
         // Each reward is given only when the ad was closed with the award flag set and the scene
-        // id matches.
+        // id matches. A mining dig that OnAdClick already started for this ad is not started again.
         if (scene == "YOUR_HIGHBOX_SCENE_ID" & award)
         {
             this.mypro.highboxzige = true;
@@ -167,7 +167,7 @@ public partial class main : MonoBehaviour
             this.uilist["高级箱提示"].SetActive(false);
         }
 
-        if (scene == "YOUR_MINING_SCENE_ID" & award)
+        if (scene == "YOUR_MINING_SCENE_ID" & award & this.mypro.gaojiwaikuangnum == 0)
         {
             this.uilist["高级挖矿提示面板"].SetActive(false);
             this.mypro.gaojiwaikuangzige = true;
@@ -1004,27 +1004,26 @@ public partial class main : MonoBehaviour
                                     // never held has no entry in itemlist and is not charged.
                                     num4 -= num3;
                                     jsonData5["num"] = num4;
-                                    // This loop sits inside the material loop, so the hp and life
-                                    // bonuses are added once for each material entry that matches.
-                                    for (int j = 0; j < array4.Length; j++)
-                                    {
-                                        if (array4[j] == "血量")
-                                        {
-                                            this.mypro.hp += int.Parse(array5[j]);
-                                            this.updatemyproshow();
-                                        }
-                                        if (array4[j] == "生命")
-                                        {
-                                            this.mypro.life += int.Parse(array5[j]);
-                                            this.updatemyproshow();
-                                        }
-                                    }
-                                    this.tips("升级成功", 1);
                                 }
                             }
                         }
                     }
                 }
+                // After the material loop, so the hp and life bonuses are added once per upgrade.
+                for (int j = 0; j < array4.Length; j++)
+                {
+                    if (array4[j] == "血量")
+                    {
+                        this.mypro.hp += int.Parse(array5[j]);
+                        this.updatemyproshow();
+                    }
+                    if (array4[j] == "生命")
+                    {
+                        this.mypro.life += int.Parse(array5[j]);
+                        this.updatemyproshow();
+                    }
+                }
+                this.tips("升级成功", 1);
             }
         }
         if (this.canautosave)

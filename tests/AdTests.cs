@@ -24,6 +24,10 @@ public class AdTests
             game.run("OnAdClick YOUR_MINING_SCENE_ID", "wait 3");
             Assert.Equal(act - 10, game.main.mypro.act);
             Assert.Equal(2, game.main.mypro.gaojiwaikuangnum);
+            // The tapped ad then closes, watched to the end: that same ad gives no second dig.
+            game.run("gaojiwakuanglookadv", "wait 3");
+            Assert.Equal(act - 10, game.main.mypro.act);
+            Assert.Equal(2, game.main.mypro.gaojiwaikuangnum);
         }
     }
 }

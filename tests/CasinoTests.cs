@@ -64,6 +64,7 @@ public class CasinoTests
                 new[] { "02 12 05 15 09", "03 13 23 07 18", "我方：Two Pairs\n庄家：Three of a kind", "庄家赢" },
                 new[] { "11 12 13 14 15", "04 14 24 34 09", "我方：Straight Flush\n庄家：Four of a Kind", "我方赢,获得10元" },
                 new[] { "01 13 25 37 0a", "02 12 04 16 08", "我方：Zilch\n庄家：One Pair", "庄家赢" },
+                new[] { "00 19 2a 3b 0c", "04 14 24 34 09", "我方：Straight\n庄家：Four of a Kind", "庄家赢" },
                 new[] { "0c 1c 04 16 08", "02 12 05 17 09", "我方：One Pair\n庄家：One Pair", "平局,重新发牌" },
             };
             foreach (string[] round in rounds)
@@ -79,6 +80,26 @@ public class CasinoTests
             game.run("fapai");
             Assert.Equal(3000, game.main.mypro.money);
             Assert.True(game.shown("换牌"));
+        }
+    }
+
+    [Fact]
+    public void DealerSwapsTheCardsOutsideItsThreeOrTwoPairs()
+    {
+        using (Game game = new Game().newgame())
+        {
+            game.main.mypro.money = 1000;
+            string[][] hands = { new[] { "03 17 13 25 23", "0 2 4" }, new[] { "03 17 13 25 27", "0 1 2 4" } };
+            foreach (string[] dealt in hands)
+            {
+                game.run("openduchang", "wuyuanchang");
+                CasinoTests.hand(game, "敌方牌堆", dealt[0]);
+                GameObject[] kept = dealt[1].Split(' ').Select(i => game.shell.scene.find("敌方牌堆/" + i)).ToArray();
+                game.run("changecard");
+                Assert.Equal(5, game.shell.scene.find("敌方牌堆").transform.childCount);
+                Assert.Equal(kept, kept.Select((card, i) => game.shell.scene.find("敌方牌堆/" + i)));
+                game.run("opencard", "closeduchang");
+            }
         }
     }
 }

@@ -62,6 +62,9 @@ public class EventTests
             Assert.Equal("里面有6角7分。", game.label("事件根/1"));
             game.run("click 事件选项根/0/0");
             Assert.Equal("6角7分", game.label("金钱"));
+            meet(game, 312, "落难商人的钱包掉在地上,");
+            Assert.Equal("里面有9角2分。", game.label("事件根/1"));
+            game.run("click 事件选项根/1/0");
             meet(game, 356, "流浪绅士拦住了你:");
             Assert.Contains("提示: 谢了您内！", game.run("click 事件选项根/0/0"));
             Assert.Equal("1角7分", game.label("金钱"));

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -264,6 +265,39 @@ public class FightTests
             Assert.Contains("冰冻了，不能动", FightTests.shoot(game, 100));
             Assert.Equal("射击(10)", game.label("攻击"));
             Assert.Equal("血量:240/240", game.label("敌人信息根/0/0"));
+        }
+    }
+
+    // The damage that a shot's message gives the enemy.
+    static int hurt(string log, string nick)
+    {
+        return int.Parse(Regex.Match(log, nick + "受到(\\d+)点伤害").Groups[1].Value);
+    }
+
+    [Fact]
+    public void EachTargetOfAShotTakesTheBuffOnceAndADeathEffectOnTheLeaderHolds()
+    {
+        using (Game game = new Game().newgame())
+        {
+            Random.InitState(3);
+            game.main.mypro.batk = 60;
+            game.main.mypro.ebaoji = -1;
+            game.main.mypro.bhp = game.main.mypro.hp = 100000;
+            FightTests.bullet(game, 4, 10);
+            game.run("initenemy 63");
+            string log = FightTests.shoot(game, 100);
+            int gap = FightTests.hurt(log, "悉达多") - FightTests.hurt(log, "耶稣");
+            game.main.mypro.status.Add(JsonMapper.ToObject("{\"nick\":\"攻击强化\",\"num\":6}"));
+            log = FightTests.shoot(game, 100);
+            Assert.Equal(gap, FightTests.hurt(log, "悉达多") - FightTests.hurt(log, "耶稣"));
+            game.main.mypro.batk = 100000;
+            game.run("initenemy 188");
+            string full = game.label("敌人信息根/0/0");
+            log = FightTests.shoot(game, 100);
+            Assert.Contains("浴火重生", log);
+            Assert.DoesNotContain("战斗胜利", log);
+            Assert.Equal(full, game.label("敌人信息根/0/0"));
+            Assert.Contains("战斗胜利", FightTests.shoot(game, 100));
         }
     }
 

@@ -30,10 +30,11 @@ public class GearTests
             game.main.itemlist.Add(row("{'id':2,'num':10}"));
             game.run("openequip");
             Assert.Equal("[ffffff]粗布:3   [ffffff]铁片:2   ", game.label("装备面板根/0/3"));
+            game.main.mypro.hp = 50;
             Assert.Contains("提示: 升级成功", game.run("click 装备面板根/0/2"));
             Assert.Equal("布甲lv1", game.label("装备面板根/0/0"));
             Assert.Equal("粗布:8", game.label("装备道具根/0"));
-            Assert.Equal("血量:110/110", game.label("血量"));
+            Assert.Equal("血量:60/110", game.label("血量"));
             game.run("click 装备面板根/0/2");
             Assert.Equal("布甲lv2", game.label("装备面板根/0/0"));
             Assert.Equal("血量+20  防御+2  ", game.label("装备面板根/0/1"));
