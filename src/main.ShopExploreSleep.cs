@@ -39,38 +39,38 @@ public partial class main : MonoBehaviour
 						// initshop instead.
 						sm.name = name;
 						//读取名字,读取价格,对应食物,生成物品到uitable里
-						int num = int.Parse(jd["buy"].ToString());
+						int price = int.Parse(jd["buy"].ToString());
 						if (isbuy)
 						{
 							// Value "12" is a percent discount, floored; a price of 100 at 15
 							// becomes 85. buyfood and buyitem must use the same formula so the
 							// shown price matches the charge.
-							num -= Mathf.FloorToInt(num * (getlifenum("12") / 100.0f));
+							price -= Mathf.FloorToInt(price * (getlifenum("12") / 100.0f));
 						}
 						else
 						{
-							num = int.Parse(jd["sell"].ToString());
+							price = int.Parse(jd["sell"].ToString());
 						}
 						sm.transform.GetChild(0).GetComponent<UILabel>().text = name;
-						sm.transform.GetChild(3).GetComponent<UILabel>().text = "售价:" + moneychange(num);
+						sm.transform.GetChild(3).GetComponent<UILabel>().text = "售价:" + moneychange(price);
 
 						//找他持有量
 						//兼容显示是否有
-						int num2 = 0;
+						int havenum = 0;
 						foreach (JsonData jd2 in foodlist)
 						{
 							int id2 = int.Parse(jd2["id"].ToString());
 							if (id == id2)
 							{
-								num2 = int.Parse(jd2["num"].ToString());
+								havenum = int.Parse(jd2["num"].ToString());
 								break;
 							}
 						}
-						if (num2 == 0)
+						if (havenum == 0)
 						{
 							sm.transform.GetChild(1).GetComponent<UILabel>().color = new Color32(178, 178, 178, 255);
 						}
-						sm.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + num2;
+						sm.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + havenum;
 						// The buy/sell handlers parse this child's name back into the id, so it
 						// must stay the plain numeric id.
 						sm.transform.GetChild(2).name = id.ToString();
@@ -98,31 +98,31 @@ public partial class main : MonoBehaviour
 						string name = jd["nick"].ToString();
 						GameObject sm = Instantiate(shopm, uilist["商店根"].transform);
 						//读取名字,读取价格,对应食物,生成物品到uitable里
-						int num = int.Parse(jd["buy"].ToString());
+						int price = int.Parse(jd["buy"].ToString());
 						if (isbuy == false)
 						{
-							num = int.Parse(jd["sell"].ToString());
+							price = int.Parse(jd["sell"].ToString());
 						}
 						sm.transform.GetChild(0).GetComponent<UILabel>().text = name;
-						sm.transform.GetChild(3).GetComponent<UILabel>().text = "售价:" + moneychange(num);
+						sm.transform.GetChild(3).GetComponent<UILabel>().text = "售价:" + moneychange(price);
 
 						//找他持有量
 						//兼容显示是否有
-						int num2 = 0;
+						int havenum = 0;
 						foreach (JsonData jd2 in foodlist)
 						{
 							int id2 = int.Parse(jd2["id"].ToString());
 							if (id == id2)
 							{
-								num2 = int.Parse(jd2["num"].ToString());
+								havenum = int.Parse(jd2["num"].ToString());
 								break;
 							}
 						}
-						if (num2 == 0)
+						if (havenum == 0)
 						{
 							sm.transform.GetChild(1).GetComponent<UILabel>().color = new Color32(178, 178, 178, 255);
 						}
-						sm.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + num2;
+						sm.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + havenum;
 						sm.transform.GetChild(2).name = id.ToString();
 						if (isbuy)
 						{
@@ -158,35 +158,35 @@ public partial class main : MonoBehaviour
 						GameObject sm = Instantiate(shopm, uilist["商店根"].transform);
 						sm.name = name;
 						//读取名字,读取价格,对应食物,生成物品到uitable里
-						int num = int.Parse(jd["buy"].ToString());
+						int price = int.Parse(jd["buy"].ToString());
 						if (isbuy)
 						{
-							num -= Mathf.FloorToInt(num * (getlifenum("12") / 100.0f));
+							price -= Mathf.FloorToInt(price * (getlifenum("12") / 100.0f));
 						}
 						else
 						{
-							num = int.Parse(jd["sell"].ToString());
+							price = int.Parse(jd["sell"].ToString());
 						}
 						sm.transform.GetChild(0).GetComponent<UILabel>().text = name;
-						sm.transform.GetChild(3).GetComponent<UILabel>().text = "售价:" + moneychange(num);
+						sm.transform.GetChild(3).GetComponent<UILabel>().text = "售价:" + moneychange(price);
 
 						//找他持有量
 						//兼容显示是否有
-						int num2 = 0;
+						int havenum = 0;
 						foreach (JsonData jd2 in itemlist)
 						{
 							int id2 = int.Parse(jd2["id"].ToString());
 							if (id == id2)
 							{
-								num2 = int.Parse(jd2["num"].ToString());
+								havenum = int.Parse(jd2["num"].ToString());
 								break;
 							}
 						}
-						if (num2 == 0)
+						if (havenum == 0)
 						{
 							sm.transform.GetChild(1).GetComponent<UILabel>().color = new Color32(178, 178, 178, 255);
 						}
-						sm.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + num2;
+						sm.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + havenum;
 						sm.transform.GetChild(2).name = id.ToString();
 						if (isbuy)
 						{
@@ -214,31 +214,31 @@ public partial class main : MonoBehaviour
 						string name = jd["nick"].ToString();
 						GameObject sm = Instantiate(shopm, uilist["商店根"].transform);
 						//读取名字,读取价格,对应食物,生成物品到uitable里
-						int num = int.Parse(jd["buy"].ToString());
+						int price = int.Parse(jd["buy"].ToString());
 						if (isbuy == false)
 						{
-							num = int.Parse(jd["sell"].ToString());
+							price = int.Parse(jd["sell"].ToString());
 						}
 						sm.transform.GetChild(0).GetComponent<UILabel>().text = name;
-						sm.transform.GetChild(3).GetComponent<UILabel>().text = "售价:" + moneychange(num);
+						sm.transform.GetChild(3).GetComponent<UILabel>().text = "售价:" + moneychange(price);
 
 						//找他持有量
 						//兼容显示是否有
-						int num2 = 0;
+						int havenum = 0;
 						foreach (JsonData jd2 in itemlist)
 						{
 							int id2 = int.Parse(jd2["id"].ToString());
 							if (id == id2)
 							{
-								num2 = int.Parse(jd2["num"].ToString());
+								havenum = int.Parse(jd2["num"].ToString());
 								break;
 							}
 						}
-						if (num2 == 0)
+						if (havenum == 0)
 						{
 							sm.transform.GetChild(1).GetComponent<UILabel>().color = new Color32(178, 178, 178, 255);
 						}
-						sm.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + num2;
+						sm.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + havenum;
 						sm.transform.GetChild(2).name = id.ToString();
 						if (isbuy)
 						{
@@ -273,17 +273,17 @@ public partial class main : MonoBehaviour
 				{
 					//找他持有量
 					//兼容显示是否有
-					int num2 = 0;
+					int havenum = 0;
 					foreach (JsonData jd2 in foodlist)
 					{
 						int id2 = int.Parse(jd2["id"].ToString());
 						if (id == id2)
 						{
-							num2 = int.Parse(jd2["num"].ToString());
+							havenum = int.Parse(jd2["num"].ToString());
 							break;
 						}
 					}
-					if (num2 == 0)
+					if (havenum == 0)
 					{
 						temp.transform.GetChild(1).GetComponent<UILabel>().color = new Color32(178, 178, 178, 255);
 					}
@@ -291,7 +291,7 @@ public partial class main : MonoBehaviour
 					{
 						temp.transform.GetChild(1).GetComponent<UILabel>().color = shopm.transform.GetChild(1).GetComponent<UILabel>().color;
 					}
-					temp.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + num2;
+					temp.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + havenum;
 				}
 			}
 
@@ -302,17 +302,17 @@ public partial class main : MonoBehaviour
 				{
 					//找他持有量
 					//兼容显示是否有
-					int num2 = 0;
+					int havenum = 0;
 					foreach (JsonData jd2 in itemlist)
 					{
 						int id2 = int.Parse(jd2["id"].ToString());
 						if (id == id2)
 						{
-							num2 = int.Parse(jd2["num"].ToString());
+							havenum = int.Parse(jd2["num"].ToString());
 							break;
 						}
 					}
-					if (num2 == 0)
+					if (havenum == 0)
 					{
 						temp.transform.GetChild(1).GetComponent<UILabel>().color = new Color32(178, 178, 178, 255);
 					}
@@ -320,7 +320,7 @@ public partial class main : MonoBehaviour
 					{
 						temp.transform.GetChild(1).GetComponent<UILabel>().color = shopm.transform.GetChild(1).GetComponent<UILabel>().color;
 					}
-					temp.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + num2;
+					temp.transform.GetChild(1).GetComponent<UILabel>().text = "已有:" + havenum;
 				}
 			}
 		}
@@ -976,17 +976,17 @@ public partial class main : MonoBehaviour
 		//天数+1
 		mypro.day++;
 		//恢复生命加30
-		int num = 30 + mypro.ehuixue;
+		int addhp = 30 + mypro.ehuixue;
 		int lasfood = mypro.food;
 		mypro.food -= 3;
-		mypro.hp += num;
+		mypro.hp += addhp;
 		mypro.gaojiwaikuangnum = 0;
 
 		//行动力恢复
 		mypro.act = mypro.bact + mypro.eact;
 
 		List<string> resultlist = new List<string>();
-		resultlist.Add("天数+1,食物-3,血量+"+num+",行动力恢复");
+		resultlist.Add("天数+1,食物-3,血量+"+addhp+",行动力恢复");
 		
 		// Food has already been reduced here, so this warns when the next sleep would take it
 		// below zero.
