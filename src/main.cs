@@ -19,10 +19,10 @@ public partial class main : MonoBehaviour
     public GameObject[] shengchanitem;
     public GameObject[] zhanjiitem;//生产详细生活按钮数组
     public GameObject tipm;//提示框预制体
-    public main.Mydata mydata;
-    public main.Mypro mypro;
-    private List<main.Enemypro> enemyprolist;
-    public main.Zhanjipro zhanjipro;
+    public Mydata mydata;
+    public Mypro mypro;
+    private List<Enemypro> enemyprolist;
+    public Zhanjipro zhanjipro;
     public List<GameObject> uiolist;
     public Dictionary<string, GameObject> uilist;
     private string adUnitId;
@@ -36,7 +36,7 @@ public partial class main : MonoBehaviour
     public bool isbattle;
     private int round;
     private bool anxia;
-    private main.Enemypro nowenemypro;
+    private Enemypro nowenemypro;
     private List<GameObject> mycardlist;
     private List<GameObject> enemycardlist;
     public GameObject paim;
@@ -243,11 +243,11 @@ public partial class main : MonoBehaviour
     private void inituilist()
     {
         this.uilist = new Dictionary<string, GameObject>();
-        foreach (GameObject gameObject in this.uiolist)
+        foreach (GameObject go in this.uiolist)
         {
             // Keys are the GameObject names; Dictionary.Add throws on a repeated name, so every
             // object in uiolist needs a unique name.
-            this.uilist.Add(gameObject.name, gameObject);
+            this.uilist.Add(go.name, go);
         }
     }
 
@@ -293,7 +293,7 @@ public partial class main : MonoBehaviour
         {
             if (ES3.KeyExists("mydata", "全局资料"))
             {
-                this.mydata = ES3.Load<main.Mydata>("mydata", "全局资料");
+                this.mydata = ES3.Load<Mydata>("mydata", "全局资料");
             }
             else
             {
@@ -346,52 +346,52 @@ public partial class main : MonoBehaviour
         this.playmusic(this.tapmap3);
         // Every key is loaded without a default value; ES3.Load throws if any key is missing from
         // the "auto" file.
-        this.mypro = ES3.Load<main.Mypro>("mypro", "auto");
-        this.mydata = ES3.Load<main.Mydata>("mydata", "全局资料");
+        this.mypro = ES3.Load<Mypro>("mypro", "auto");
+        this.mydata = ES3.Load<Mydata>("mydata", "全局资料");
         this.mainbtnlist = ES3.Load<List<bool>>("mainbtnlist", "auto");
-        List<string> list = ES3.Load<List<string>>("itemlist", "auto");
+        List<string> itemjsons = ES3.Load<List<string>>("itemlist", "auto");
         // Stocks are saved as JSON strings and parsed back into JsonData objects one entry at a
         // time.
         this.itemlist = new List<JsonData>();
-        foreach (string jsonString in list)
+        foreach (string itemjson in itemjsons)
         {
-            this.itemlist.Add(JsonMapper.ToObject(jsonString));
+            this.itemlist.Add(JsonMapper.ToObject(itemjson));
         }
-        List<string> list2 = ES3.Load<List<string>>("foodlist", "auto");
+        List<string> foodjsons = ES3.Load<List<string>>("foodlist", "auto");
         this.foodlist = new List<JsonData>();
-        foreach (string jsonString2 in list2)
+        foreach (string foodjson in foodjsons)
         {
-            this.foodlist.Add(JsonMapper.ToObject(jsonString2));
+            this.foodlist.Add(JsonMapper.ToObject(foodjson));
         }
-        List<string> list3 = ES3.Load<List<string>>("equiplist", "auto");
+        List<string> equipjsons = ES3.Load<List<string>>("equiplist", "auto");
         this.equiplist = new List<JsonData>();
-        foreach (string jsonString3 in list3)
+        foreach (string equipjson in equipjsons)
         {
-            this.equiplist.Add(JsonMapper.ToObject(jsonString3));
+            this.equiplist.Add(JsonMapper.ToObject(equipjson));
         }
-        List<string> list4 = ES3.Load<List<string>>("shenghuolist", "auto");
+        List<string> shenghuojsons = ES3.Load<List<string>>("shenghuolist", "auto");
         this.shenghuolist = new List<JsonData>();
-        foreach (string jsonString4 in list4)
+        foreach (string shenghuojson in shenghuojsons)
         {
-            this.shenghuolist.Add(JsonMapper.ToObject(jsonString4));
+            this.shenghuolist.Add(JsonMapper.ToObject(shenghuojson));
         }
-        List<string> list5 = ES3.Load<List<string>>("battlelist", "auto");
+        List<string> battlejsons = ES3.Load<List<string>>("battlelist", "auto");
         this.battlelist = new List<JsonData>();
-        foreach (string jsonString5 in list5)
+        foreach (string battlejson in battlejsons)
         {
-            this.battlelist.Add(JsonMapper.ToObject(jsonString5));
+            this.battlelist.Add(JsonMapper.ToObject(battlejson));
         }
-        List<string> list6 = ES3.Load<List<string>>("factorylist", "auto");
+        List<string> factoryjsons = ES3.Load<List<string>>("factorylist", "auto");
         this.factorylist = new List<JsonData>();
-        foreach (string jsonString6 in list6)
+        foreach (string factoryjson in factoryjsons)
         {
-            this.factorylist.Add(JsonMapper.ToObject(jsonString6));
+            this.factorylist.Add(JsonMapper.ToObject(factoryjson));
         }
-        List<string> list7 = ES3.Load<List<string>>("zidanlist", "auto");
+        List<string> zidanjsons = ES3.Load<List<string>>("zidanlist", "auto");
         this.zidanlist = new List<JsonData>();
-        foreach (string jsonString7 in list7)
+        foreach (string zidanjson in zidanjsons)
         {
-            this.zidanlist.Add(JsonMapper.ToObject(jsonString7));
+            this.zidanlist.Add(JsonMapper.ToObject(zidanjson));
         }
         this.tujianlist = ES3.Load<List<int>>("tujianlist", "auto");
         this.zhanjipro.hp = ES3.Load<int>("zhanjihp", "auto");
@@ -501,21 +501,21 @@ public partial class main : MonoBehaviour
             this.mainbtnlist[4] = true;
             this.mainbtnlist[5] = true;
             this.mainbtnlist[6] = true;
-            int num = 0;
-            foreach (JsonData jsonData in this.chengjiuolist)
+            int prizesum = 0;
+            foreach (JsonData chengjiuinfo in this.chengjiuolist)
             {
-                int num2 = int.Parse(jsonData["num"].ToString());
-                int num3 = int.Parse(jsonData["prize"].ToString());
-                int num4 = int.Parse(jsonData["id"].ToString());
-                if (PlayerPrefs.GetInt("cj" + num4) >= num2)
+                int num = int.Parse(chengjiuinfo["num"].ToString());
+                int prize = int.Parse(chengjiuinfo["prize"].ToString());
+                int id = int.Parse(chengjiuinfo["id"].ToString());
+                if (PlayerPrefs.GetInt("cj" + id) >= num)
                 {
-                    num += num3;
+                    prizesum += prize;
                 }
             }
             // Endless mode starts with money equal to twice the summed prizes of every achievement
             // whose saved counter "cj"+id has reached its "num". For example, prizes 100 and 50
             // reached give 300.
-            this.mypro.money = num * 2;
+            this.mypro.money = prizesum * 2;
         }
         else
         {
@@ -620,12 +620,12 @@ public partial class main : MonoBehaviour
             this.uilist["目的地"].GetComponent<UILabel>().text = "目的地:第" + PlayerPrefs.GetInt("wujinfloor") + "层";
             // Endless floors are 35 m long, and every fifth floor is 50 m. For example, floor 10
             // is 50 m and floor 11 is 35 m.
-            int num = 35;
+            int distance = 35;
             if (PlayerPrefs.GetInt("wujinfloor") % 5 == 0)
             {
-                num = 50;
+                distance = 50;
             }
-            this.mypro.distance = num;
+            this.mypro.distance = distance;
             this.uilist["距离"].GetComponent<UILabel>().text = "距离:" + this.mypro.distance + "米";
             return;
         }
@@ -773,69 +773,69 @@ public partial class main : MonoBehaviour
     {
         Equipadd result;
         result = default(Equipadd);
-        foreach (JsonData jsonData in this.equiplist)
+        foreach (JsonData myequip in this.equiplist)
         {
             // Level 0 entries add nothing, so they can stay in equiplist without counting.
-            int num = int.Parse(jsonData["lv"].ToString());
-            if (num >= 1)
+            int lv = int.Parse(myequip["lv"].ToString());
+            if (lv >= 1)
             {
-                foreach (JsonData jsonData2 in this.equipolist)
+                foreach (JsonData equipinfo in this.equipolist)
                 {
-                    if (jsonData["id"].ToString() == jsonData2["id"].ToString())
+                    if (myequip["id"].ToString() == equipinfo["id"].ToString())
                     {
-                        string[] array = jsonData2["pro"].ToString().Split(new char[]
+                        string[] pros = equipinfo["pro"].ToString().Split(new char[]
                         {
                             '&'
                         });
-                        string[] array2 = jsonData2["proadd"].ToString().Split(new char[]
+                        string[] proadds = equipinfo["proadd"].ToString().Split(new char[]
                         {
                             '&'
                         });
-                        for (int i = 0; i < array.Length; i++)
+                        for (int i = 0; i < pros.Length; i++)
                         {
                             // Each stat bonus is the equipment level times its per-level step in
                             // "proadd", matched by position to the names in "pro". For example,
                             // level 3 with pro "血量&射击" and proadd "5&2" adds 15 to ehp and 6 to
                             // eatk. "proadd" must have at least as many '&' parts as "pro", or the
                             // index runs past its end.
-                            int num2 = num * int.Parse(array2[i]);
-                            switch (array[i])
+                            int bonus = lv * int.Parse(proadds[i]);
+                            switch (pros[i])
                             {
                                 case "血量":
-                                    result.ehp += num2;
+                                    result.ehp += bonus;
                                     break;
                                 case "射击":
-                                    result.eatk += num2;
+                                    result.eatk += bonus;
                                     break;
                                 case "防御":
-                                    result.edef += num2;
+                                    result.edef += bonus;
                                     break;
                                 case "行动力":
-                                    result.eact += num2;
+                                    result.eact += bonus;
                                     break;
                                 case "反伤":
-                                    result.efanshang += num2;
+                                    result.efanshang += bonus;
                                     break;
                                 case "暴击":
-                                    result.ebaoji += num2;
+                                    result.ebaoji += bonus;
                                     break;
                                 case "回血":
-                                    result.ehuixue += num2;
+                                    result.ehuixue += bonus;
                                     break;
                                 case "会心伤害":
-                                    result.ehuixin += num2;
+                                    result.ehuixin += bonus;
                                     break;
                                 case "回避":
-                                    result.ehuibi += num2;
+                                    result.ehuibi += bonus;
                                     break;
                                 case "暴伤":
-                                    result.ebaoshang += num2;
+                                    result.ebaoshang += bonus;
                                     break;
                                 case "反击":
-                                    result.efanji += num2;
+                                    result.efanji += bonus;
                                     break;
                                 case "逃跑":
-                                    result.etaopao += num2;
+                                    result.etaopao += bonus;
                                     break;
                                 case "行动伤害":
                                     result.isxingdongli = true;
@@ -874,25 +874,25 @@ public partial class main : MonoBehaviour
 
     public void additem(int id, int num)
     {
-        int num2 = 0;
-        foreach (JsonData jsonData in this.itemlist)
+        int matchnum = 0;
+        foreach (JsonData myitem in this.itemlist)
         {
             // Ids are compared as strings. Every matching entry gets the amount, and a new entry
             // is added only when none match.
-            if (jsonData["id"].ToString() == id.ToString())
+            if (myitem["id"].ToString() == id.ToString())
             {
-                int num3 = int.Parse(jsonData["num"].ToString());
-                num3 += num;
-                jsonData["num"] = num3;
-                num2++;
+                int havenum = int.Parse(myitem["num"].ToString());
+                havenum += num;
+                myitem["num"] = havenum;
+                matchnum++;
             }
         }
-        if (num2 <= 0)
+        if (matchnum <= 0)
         {
-            JsonData jsonData2 = new JsonData();
-            jsonData2["id"] = id;
-            jsonData2["num"] = num;
-            this.itemlist.Add(jsonData2);
+            JsonData newitem = new JsonData();
+            newitem["id"] = id;
+            newitem["num"] = num;
+            this.itemlist.Add(newitem);
         }
         if (this.canautosave)
         {
@@ -902,24 +902,24 @@ public partial class main : MonoBehaviour
 
     private void addfood(int id, int num)
     {
-        int num2 = 0;
-        foreach (JsonData jsonData in this.foodlist)
+        int matchnum = 0;
+        foreach (JsonData myfood in this.foodlist)
         {
-            if (jsonData["id"].ToString() == id.ToString())
+            if (myfood["id"].ToString() == id.ToString())
             {
-                int num3 = int.Parse(jsonData["num"].ToString());
-                num3 += num;
-                jsonData["num"] = num3;
-                num2++;
+                int havenum = int.Parse(myfood["num"].ToString());
+                havenum += num;
+                myfood["num"] = havenum;
+                matchnum++;
             }
         }
         // With no entry for this id, a new one starts at the given amount.
-        if (num2 <= 0)
+        if (matchnum <= 0)
         {
-            JsonData jsonData2 = new JsonData();
-            jsonData2["id"] = id;
-            jsonData2["num"] = num;
-            this.foodlist.Add(jsonData2);
+            JsonData newfood = new JsonData();
+            newfood["id"] = id;
+            newfood["num"] = num;
+            this.foodlist.Add(newfood);
         }
         if (this.canautosave)
         {
@@ -929,97 +929,97 @@ public partial class main : MonoBehaviour
 
     private void addequip(int id)
     {
-        bool flag = false;
-        int num = 0;
+        bool found = false;
+        int lv = 0;
         // Id 16 also grants 20 soul on every add, whether the equipment is new or upgraded.
         if (id == 16)
         {
             this.mypro.soul += 20;
         }
-        foreach (JsonData jsonData in this.equiplist)
+        foreach (JsonData myequip in this.equiplist)
         {
-            if (id.ToString() == jsonData["id"].ToString())
+            if (id.ToString() == myequip["id"].ToString())
             {
-                // The level before the upgrade is kept in num, because the cost formula below uses
+                // The level before the upgrade is kept in lv, because the cost formula below uses
                 // it.
-                num = int.Parse(jsonData["lv"].ToString());
-                jsonData["lv"] = num + 1;
-                flag = true;
+                lv = int.Parse(myequip["lv"].ToString());
+                myequip["lv"] = lv + 1;
+                found = true;
             }
         }
-        // New equipment starts at level 1; the cost below is then charged with num still 0.
-        if (!flag)
+        // New equipment starts at level 1; the cost below is then charged with lv still 0.
+        if (!found)
         {
-            JsonData jsonData2 = new JsonData();
-            jsonData2["lv"] = 1;
-            jsonData2["id"] = id;
-            this.equiplist.Add(jsonData2);
+            JsonData newequip = new JsonData();
+            newequip["lv"] = 1;
+            newequip["id"] = id;
+            this.equiplist.Add(newequip);
         }
-        foreach (JsonData jsonData3 in this.equipolist)
+        foreach (JsonData equipinfo in this.equipolist)
         {
-            int num2 = int.Parse(jsonData3["id"].ToString());
-            if (id == num2)
+            int equipid = int.Parse(equipinfo["id"].ToString());
+            if (id == equipid)
             {
-                string[] array = jsonData3["sucai"].ToString().Split(new char[]
+                string[] sucais = equipinfo["sucai"].ToString().Split(new char[]
                 {
                     '&'
                 });
-                string[] array2 = jsonData3["sucaiadd"].ToString().Split(new char[]
+                string[] sucaiadds = equipinfo["sucaiadd"].ToString().Split(new char[]
                 {
                     '&'
                 });
-                string[] array3 = jsonData3["sucainum"].ToString().Split(new char[]
+                string[] sucainums = equipinfo["sucainum"].ToString().Split(new char[]
                 {
                     '&'
                 });
-                string[] array4 = jsonData3["pro"].ToString().Split(new char[]
+                string[] pros = equipinfo["pro"].ToString().Split(new char[]
                 {
                     '&'
                 });
-                string[] array5 = jsonData3["proadd"].ToString().Split(new char[]
+                string[] proadds = equipinfo["proadd"].ToString().Split(new char[]
                 {
                     '&'
                 });
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < sucais.Length; i++)
                 {
                     // Material cost is the base amount plus the per-level step times the level
-                    // before this upgrade; num is 0 when the equipment is new. For example,
+                    // before this upgrade; lv is 0 when the equipment is new. For example,
                     // sucainum 10 and sucaiadd 5 at level 2 cost 10 + 5*2 = 20. "sucai",
                     // "sucaiadd" and "sucainum" must line up part for part.
-                    int num3 = int.Parse(array3[i]) + int.Parse(array2[i]) * num;
-                    int num4 = 0;
-                    foreach (JsonData jsonData4 in this.itemolist)
+                    int needsucai = int.Parse(sucainums[i]) + int.Parse(sucaiadds[i]) * lv;
+                    int havenum = 0;
+                    foreach (JsonData iteminfo in this.itemolist)
                     {
-                        if (jsonData4["nick"].ToString() == array[i])
+                        if (iteminfo["nick"].ToString() == sucais[i])
                         {
-                            int num5 = int.Parse(jsonData4["id"].ToString());
-                            foreach (JsonData jsonData5 in this.itemlist)
+                            int itemid = int.Parse(iteminfo["id"].ToString());
+                            foreach (JsonData myitem in this.itemlist)
                             {
-                                int num6 = int.Parse(jsonData5["id"].ToString());
-                                if (num5 == num6)
+                                int myitemid = int.Parse(myitem["id"].ToString());
+                                if (itemid == myitemid)
                                 {
-                                    num4 = int.Parse(jsonData5["num"].ToString());
+                                    havenum = int.Parse(myitem["num"].ToString());
                                     // The count is reduced with no lower bound, so it can go
                                     // negative if the stock is short. A material the player has
                                     // never held has no entry in itemlist and is not charged.
-                                    num4 -= num3;
-                                    jsonData5["num"] = num4;
+                                    havenum -= needsucai;
+                                    myitem["num"] = havenum;
                                 }
                             }
                         }
                     }
                 }
                 // After the material loop, so the hp and life bonuses are added once per upgrade.
-                for (int j = 0; j < array4.Length; j++)
+                for (int j = 0; j < pros.Length; j++)
                 {
-                    if (array4[j] == "血量")
+                    if (pros[j] == "血量")
                     {
-                        this.mypro.hp += int.Parse(array5[j]);
+                        this.mypro.hp += int.Parse(proadds[j]);
                         this.updatemyproshow();
                     }
-                    if (array4[j] == "生命")
+                    if (pros[j] == "生命")
                     {
-                        this.mypro.life += int.Parse(array5[j]);
+                        this.mypro.life += int.Parse(proadds[j]);
                         this.updatemyproshow();
                     }
                 }
@@ -1192,12 +1192,12 @@ public partial class main : MonoBehaviour
     #region 存档
     public void savemydata()
     {
-        ES3.Save<main.Mydata>("mydata", this.mydata, "全局资料");
+        ES3.Save<Mydata>("mydata", this.mydata, "全局资料");
     }
 
     public void savemypro(string file)
     {
-        ES3.Save<main.Mypro>("mypro", this.mypro, file);
+        ES3.Save<Mypro>("mypro", this.mypro, file);
     }
 
     void savelist(string key, List<JsonData> list, string file)
