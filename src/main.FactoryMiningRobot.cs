@@ -23,39 +23,39 @@ public partial class main : MonoBehaviour
         playmusic(tapmap3);
         foreach (JsonData je in this.battleolist)
         {
-            int num = int.Parse(je["id"].ToString());
-            if (this.battleid == num)
+            int id = int.Parse(je["id"].ToString());
+            if (this.battleid == id)
             {
-                int num2 = 0;
-                int num3 = 0;
-                int num4 = int.Parse(je["maxlv"].ToString());
-                int num5 = int.Parse(je["cost"].ToString());
-                int num6 = int.Parse(je["costadd"].ToString());
-                int num7 = int.Parse(je["num"].ToString());
-                int num8 = int.Parse(je["numadd"].ToString());
-                string[] array = je["parent"].ToString().Split(new char[]
+                int soul = 0;
+                int lv = 0;
+                int maxlv = int.Parse(je["maxlv"].ToString());
+                int cost = int.Parse(je["cost"].ToString());
+                int costadd = int.Parse(je["costadd"].ToString());
+                int num = int.Parse(je["num"].ToString());
+                int numadd = int.Parse(je["numadd"].ToString());
+                string[] parents = je["parent"].ToString().Split(new char[]
                 {
                     '&'
                 });
 
-                foreach (JsonData je2 in this.battlelist)
+                foreach (JsonData mybattle in this.battlelist)
                 {
-                    int num9 = int.Parse(je2["id"].ToString());
-                    if (num == num9)
+                    int mybattleid = int.Parse(mybattle["id"].ToString());
+                    if (id == mybattleid)
                     {
                         // A skill with no entry in battlelist keeps lv 0 and soul 0 here, so its
                         // first cost is just the base cost.
-                        num3 = int.Parse(je2["lv"].ToString());
-                        num2 = int.Parse(je2["soul"].ToString());
+                        lv = int.Parse(mybattle["lv"].ToString());
+                        soul = int.Parse(mybattle["soul"].ToString());
                     }
                 }
 
                 // Cores needed for the next level grow linearly with the current level: cost + lv
                 // * costadd. For example, with cost 3, costadd 2 and lv 4, ten cores are needed.
-                int n = num5 + num3 * num6;
+                int needsoul = cost + lv * costadd;
                
 
-                if (num3 >= num4)
+                if (lv >= maxlv)
                 {
                   
                     this.tips("已达到最高", 0);
@@ -67,28 +67,28 @@ public partial class main : MonoBehaviour
                 else
                 {
                     // Each id in "parent" must already be at its own maxlv before this skill can
-                    // take a core. flag only records that at least one parent has an entry in
+                    // take a core. hasparent only records that at least one parent has an entry in
                     // battlelist.
-                    bool flag = false;
-                    for (int i = 0; i < array.Length; i++)
+                    bool hasparent = false;
+                    for (int i = 0; i < parents.Length; i++)
                     {
-                        int num11 = int.Parse(array[i].ToString());
-                        int num12 = 0;
-                        foreach (JsonData je3 in this.battleolist)
+                        int parentid = int.Parse(parents[i].ToString());
+                        int parentmaxlv = 0;
+                        foreach (JsonData battleinfo in this.battleolist)
                         {
-                            if (int.Parse(je3["id"].ToString()) == num11)
+                            if (int.Parse(battleinfo["id"].ToString()) == parentid)
                             {
-                                num12 = int.Parse(je3["maxlv"].ToString());
+                                parentmaxlv = int.Parse(battleinfo["maxlv"].ToString());
                             }
                         }
 
-                        foreach (JsonData je4 in this.battlelist)
+                        foreach (JsonData mybattle in this.battlelist)
                         {
-                            int num10 = int.Parse(je4["id"].ToString());
-                            if (num11 == num10)
+                            int mybattleid = int.Parse(mybattle["id"].ToString());
+                            if (parentid == mybattleid)
                             {
-                                flag = true;
-                                if (int.Parse(je4["lv"].ToString()) < num12)
+                                hasparent = true;
+                                if (int.Parse(mybattle["lv"].ToString()) < parentmaxlv)
                                 {
                                     this.tips("前置核心不足", 0);
                                     return;
@@ -99,58 +99,58 @@ public partial class main : MonoBehaviour
 
                     // Skills 1 and 2 are the roots and may be raised without any parent entry.
                     // Every other skill needs at least one parent present in battlelist.
-                    if (num != 1 && num != 2 && !flag)
+                    if (id != 1 && id != 2 && !hasparent)
                     {
                         this.tips("前置核心不足", 0);
                     }
-                    else if (num != 2 && num != 1 && !flag)
+                    else if (id != 2 && id != 1 && !hasparent)
                     {
                         this.tips("前置核心不足", 0);
                     }
                     else
                     {
                         this.mypro.soul--;
-                        num2++;
+                        soul++;
                         // While getlifenum("10") is positive, each core spent counts twice toward
                         // the level.
                         if (this.getlifenum("10") > 0)
                         {
-                            num2++;
+                            soul++;
                             this.tips("额外增加了1", 1);
                         }
                         // On a level-up the counter resets to 0. At maxlv the level is clamped and
                         // the counter keeps its value, and the maxlv check above blocks any
                         // further spending.
-                        if (num2 >= n)
+                        if (soul >= needsoul)
                         {
-                            if (++num3 >= num4)
+                            if (++lv >= maxlv)
                             {
-                                num3 = num4;
+                                lv = maxlv;
                             }
                             else
                             {
-                                num2 = 0;
+                                soul = 0;
                             }
                         }
-                        bool flag2 = false;
-                        foreach (JsonData je5 in this.battlelist)
+                        bool found = false;
+                        foreach (JsonData mybattle in this.battlelist)
                         {
-                            int num13 = int.Parse(je5["id"].ToString());
-                            if (this.battleid == num13)
+                            int mybattleid = int.Parse(mybattle["id"].ToString());
+                            if (this.battleid == mybattleid)
                             {
-                                je5["lv"] = num3;
-                                je5["soul"] = num2;
-                                flag2 = true;
+                                mybattle["lv"] = lv;
+                                mybattle["soul"] = soul;
+                                found = true;
                             }
                         }
                         // When no entry matched, a new one is added holding the level and
                         // progress worked out above.
-                        if (!flag2)
+                        if (!found)
                         {
                             JsonData jsonData = new JsonData();
                             jsonData["id"] = this.battleid;
-                            jsonData["lv"] = num3;
-                            jsonData["soul"] = num2;
+                            jsonData["lv"] = lv;
+                            jsonData["soul"] = soul;
                             this.battlelist.Add(jsonData);
                         }
 
@@ -194,77 +194,77 @@ public partial class main : MonoBehaviour
         this.updateshengchanitem();
         foreach (JsonData je in this.factoryolist)
         {
-            int num = int.Parse(je["id"].ToString());
-            string text = je["nick"].ToString();
-            string text2 = je["des"].ToString();
-            int num2 = int.Parse(je["maxlv"].ToString());
-            string[] array = je["lv1sucai"].ToString().Split(new char[]
+            int factoryid = int.Parse(je["id"].ToString());
+            string nick = je["nick"].ToString();
+            string des = je["des"].ToString();
+            int maxlv = int.Parse(je["maxlv"].ToString());
+            string[] sucais = je["lv1sucai"].ToString().Split(new char[]
             {
                 '&'
             });
-            string[] array2 = je["lv1sucainum"].ToString().Split(new char[]
+            string[] sucainums = je["lv1sucainum"].ToString().Split(new char[]
             {
                 '&'
             });
-            int num3 = int.Parse(je["lv1num"].ToString());
-            string[] array3 = je["place"].ToString().Split(new char[]
+            int num = int.Parse(je["lv1num"].ToString());
+            string[] places = je["place"].ToString().Split(new char[]
             {
                 '&'
             });
             GameObject gameObject = Instantiate(this.shengchanm, this.uilist["生产根"].transform);
-            gameObject.transform.GetChild(0).GetComponent<UILabel>().text = text;
-            string text3 = "";
-            for (int i = 0; i < array.Length; i++)
+            gameObject.transform.GetChild(0).GetComponent<UILabel>().text = nick;
+            string sucaitext = "";
+            for (int i = 0; i < sucais.Length; i++)
             {
-                foreach (JsonData je2 in this.itemolist)
+                foreach (JsonData iteminfo in this.itemolist)
                 {
-                    if (je2["id"].ToString() == array[i])
+                    if (iteminfo["id"].ToString() == sucais[i])
                     {
-                        text3 += je2["nick"].ToString();
-                        text3 = text3 + array2[i] + " ";
+                        sucaitext += iteminfo["nick"].ToString();
+                        sucaitext = sucaitext + sucainums[i] + " ";
                     }
                 }
             }
 
-            gameObject.transform.GetChild(1).GetComponent<UILabel>().text = text3;
+            gameObject.transform.GetChild(1).GetComponent<UILabel>().text = sucaitext;
             // The description holds the token "num", which is replaced with the level-1 stat
             // value.
-            string text4 = text2.Replace("num", num3.ToString());
-            gameObject.transform.GetChild(2).GetComponent<UILabel>().text = text4;
+            string destext = des.Replace("num", num.ToString());
+            gameObject.transform.GetChild(2).GetComponent<UILabel>().text = destext;
             // The button's object name carries the part id. shengchan parses it back with
             // int.Parse.
-            gameObject.transform.GetChild(3).name = num.ToString();
+            gameObject.transform.GetChild(3).name = factoryid.ToString();
             UIEventListener.Get(gameObject.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.shengchan);
-            string text5 = "位置:";
+            string placetext = "位置:";
             // Place codes 1 to 6 map to the six robot slots. Any other code adds nothing to the
             // label.
-            foreach (string text6 in array3)
+            foreach (string place in places)
             {
-                switch (text6)
+                switch (place)
                 {
                    
                     case "1":
-                        text5 += "头部 ";
+                        placetext += "头部 ";
                         break;
                     case "2":
-                        text5 += "左手 ";
+                        placetext += "左手 ";
                         break;
                     case "3":
-                        text5 += "右手 ";
+                        placetext += "右手 ";
                         break;
                     case "4":
-                        text5 += "胸部 ";
+                        placetext += "胸部 ";
                         break;
                     case "5":
-                        text5 += "左腿 ";
+                        placetext += "左腿 ";
                         break;
                     case "6":
-                        text5 += "右腿 ";
+                        placetext += "右腿 ";
                         break;
                 }
             }
 
-            gameObject.transform.GetChild(4).GetComponent<UILabel>().text = text5;
+            gameObject.transform.GetChild(4).GetComponent<UILabel>().text = placetext;
         }
         this.uilist["生产根"].GetComponent<UITable>().Reposition();
     }
@@ -281,13 +281,13 @@ public partial class main : MonoBehaviour
             {
                 if (this.shengchanitem[i].name == je["nick"].ToString())
                 {
-                    string a = je["id"].ToString();
+                    string itemid = je["id"].ToString();
                     int num = 0;
-                    foreach (JsonData je2 in this.itemlist)
+                    foreach (JsonData myitem in this.itemlist)
                     {
-                        if (je2["id"].ToString() == a)
+                        if (myitem["id"].ToString() == itemid)
                         {
-                            num = int.Parse(je2["num"].ToString());
+                            num = int.Parse(myitem["num"].ToString());
                         }
                     }
 
@@ -303,56 +303,56 @@ public partial class main : MonoBehaviour
     /// </summary>
     public void shengchan(GameObject go)
     {
-        int num = int.Parse(go.name);
-        int num2 = 0;
+        int id = int.Parse(go.name);
+        int passnum = 0;
         foreach (JsonData je in this.factoryolist)
         {
-            int num3 = int.Parse(je["id"].ToString());
-            if (num == num3)
+            int factoryid = int.Parse(je["id"].ToString());
+            if (id == factoryid)
             {
-                string[] array = je["lv1sucai"].ToString().Split(new char[]
+                string[] sucais = je["lv1sucai"].ToString().Split(new char[]
                 {
                     '&'
                 });
-                string[] array2 = je["lv1sucainum"].ToString().Split(new char[]
+                string[] sucainums = je["lv1sucainum"].ToString().Split(new char[]
                 {
                     '&'
                 });
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < sucais.Length; i++)
                 {
-                    int num4 = int.Parse(array2[i]);
-                    int num5 = 0;
-                    foreach (JsonData je2 in this.itemolist)
+                    int sucainum = int.Parse(sucainums[i]);
+                    int havenum = 0;
+                    foreach (JsonData iteminfo in this.itemolist)
                     {
-                        if (je2["id"].ToString() == array[i].ToString())
+                        if (iteminfo["id"].ToString() == sucais[i].ToString())
                         {
-                            int num6 = int.Parse(je2["id"].ToString());
-                            foreach (JsonData je3 in this.itemlist)
+                            int itemid = int.Parse(iteminfo["id"].ToString());
+                            foreach (JsonData myitem in this.itemlist)
                             {
-                                int num7 = int.Parse(je3["id"].ToString());
-                                if (num6 == num7)
+                                int myitemid = int.Parse(myitem["id"].ToString());
+                                if (itemid == myitemid)
                                 {
-                                    num5 = int.Parse(je3["num"].ToString());
+                                    havenum = int.Parse(myitem["num"].ToString());
                                 }
                             }
                         }
                     }
 
-                    if (num5 < num4)
+                    if (havenum < sucainum)
                     {
                         this.tips("材料不足", 0);
                         return;
                     }
-                    // num2 counts materials that passed the check. It stays 0 when no definition
+                    // passnum counts materials that passed the check. It stays 0 when no definition
                     // matches the id, and then no part is made.
-                    num2++;
+                    passnum++;
                 }
             }
         }
 
-        if (num2 >= 1)
+        if (passnum >= 1)
         {
-            this.addejingpian(num);
+            this.addejingpian(id);
             playmusic(equipmp3);
             this.updateshengchan();
             if (canautosave)
@@ -379,36 +379,36 @@ public partial class main : MonoBehaviour
         this.factorylist.Add(jsonData);
         foreach (JsonData je in this.factoryolist)
         {
-            int num = int.Parse(je["id"].ToString());
-            if (id == num)
+            int factoryid = int.Parse(je["id"].ToString());
+            if (id == factoryid)
             {
-                string[] array = je["lv1sucai"].ToString().Split(new char[]
+                string[] sucais = je["lv1sucai"].ToString().Split(new char[]
                 {
                     '&'
                 });
-                string[] array2 = je["lv1sucainum"].ToString().Split(new char[]
+                string[] sucainums = je["lv1sucainum"].ToString().Split(new char[]
                 {
                     '&'
                 });
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < sucais.Length; i++)
                 {
-                    int num2 = int.Parse(array2[i]);
-                    int num3 = 0;
-                    foreach (JsonData je2 in this.itemolist)
+                    int sucainum = int.Parse(sucainums[i]);
+                    int havenum = 0;
+                    foreach (JsonData iteminfo in this.itemolist)
                     {
-                        if (je2["id"].ToString() == array[i].ToString())
+                        if (iteminfo["id"].ToString() == sucais[i].ToString())
                         {
-                            int num4 = int.Parse(je2["id"].ToString());
-                            foreach (JsonData je3 in this.itemlist)
+                            int itemid = int.Parse(iteminfo["id"].ToString());
+                            foreach (JsonData myitem in this.itemlist)
                             {
-                                int num5 = int.Parse(je3["id"].ToString());
-                                if (num4 == num5)
+                                int myitemid = int.Parse(myitem["id"].ToString());
+                                if (itemid == myitemid)
                                 {
-                                    num3 = int.Parse(je3["num"].ToString());
+                                    havenum = int.Parse(myitem["num"].ToString());
                                     // Counts are overwritten with the reduced value, so a material
                                     // checked by shengchan cannot drop below zero here.
-                                    num3 -= num2;
-                                    je3["num"] = num3;
+                                    havenum -= sucainum;
+                                    myitem["num"] = havenum;
                                     this.tips("升级成功", 1);
                                 }
                             }
@@ -436,13 +436,13 @@ public partial class main : MonoBehaviour
             {
                 if (this.shengchanitem[i].name == je["nick"].ToString())
                 {
-                    string a = je["id"].ToString();
+                    string itemid = je["id"].ToString();
                     int num = 0;
-                    foreach (JsonData je2 in this.itemlist)
+                    foreach (JsonData myitem in this.itemlist)
                     {
-                        if (je2["id"].ToString() == a)
+                        if (myitem["id"].ToString() == itemid)
                         {
-                            num = int.Parse(je2["num"].ToString());
+                            num = int.Parse(myitem["num"].ToString());
                         }
                     }
 
@@ -450,86 +450,86 @@ public partial class main : MonoBehaviour
                 }
             }
         }
-        foreach (JsonData je3 in this.factoryolist)
+        foreach (JsonData factoryinfo in this.factoryolist)
         {
-            int num2 = int.Parse(je3["id"].ToString());
-            string text = je3["nick"].ToString();
-            string text2 = je3["des"].ToString();
-            int num3 = int.Parse(je3["maxlv"].ToString());
-            string[] array = je3["place"].ToString().Split(new char[]
+            int factoryid = int.Parse(factoryinfo["id"].ToString());
+            string nick = factoryinfo["nick"].ToString();
+            string des = factoryinfo["des"].ToString();
+            int maxlv = int.Parse(factoryinfo["maxlv"].ToString());
+            string[] places = factoryinfo["place"].ToString().Split(new char[]
             {
                 '&'
             });
-            foreach (JsonData je4 in this.factorylist)
+            foreach (JsonData myfactory in this.factorylist)
             {
-                string text3 = je4["uid"].ToString();
-                int num4 = int.Parse(je4["id"].ToString());
-                string text4 = je4["lv"].ToString();
-                if (num2 == num4)
+                string uid = myfactory["uid"].ToString();
+                int myfactoryid = int.Parse(myfactory["id"].ToString());
+                string lv = myfactory["lv"].ToString();
+                if (factoryid == myfactoryid)
                 {
                     GameObject gameObject = Instantiate(this.jinjiem, this.uilist["进阶根"].transform);
-                    gameObject.transform.GetChild(0).GetComponent<UILabel>().text = text+"lv"+text4;
+                    gameObject.transform.GetChild(0).GetComponent<UILabel>().text = nick+"lv"+lv;
                     // Costs are read from the keys "lv{level}sucai", "lv{level}sucainum" and
                     // "lv{level}num". The definition must have them for every level from 1 up to
                     // and including maxlv, because they are read before the max check.
-                    string[] array2 = je3["lv" + text4 + "sucai"].ToString().Split(new char[]
+                    string[] sucais = factoryinfo["lv" + lv + "sucai"].ToString().Split(new char[]
                     {
                         '&'
                     });
-                    string[] array3 = je3["lv" + text4 + "sucainum"].ToString().Split(new char[]
+                    string[] sucainums = factoryinfo["lv" + lv + "sucainum"].ToString().Split(new char[]
                     {
                         '&'
                     });
-                    int num5 = int.Parse(je3["lv" + text4 + "num"].ToString());
-                    string text5 = "";
-                    for (int i = 0; i < array2.Length; i++)
+                    int num = int.Parse(factoryinfo["lv" + lv + "num"].ToString());
+                    string sucaitext = "";
+                    for (int i = 0; i < sucais.Length; i++)
                     {
-                        foreach (JsonData je5 in this.itemolist)
+                        foreach (JsonData iteminfo in this.itemolist)
                         {
-                            if (je5["id"].ToString() == array2[i])
+                            if (iteminfo["id"].ToString() == sucais[i])
                             {
-                                text5 += je5["nick"].ToString();
-                                text5 = text5 + array3[i] + " ";
+                                sucaitext += iteminfo["nick"].ToString();
+                                sucaitext = sucaitext + sucainums[i] + " ";
                             }
                         }
                     }
                     // At maxlv the cost text is replaced so no cost is shown.
-                    if(int.Parse(text4)>=num3)
+                    if(int.Parse(lv)>=maxlv)
                     {
-                        text5 = "最高级";
+                        sucaitext = "最高级";
                     }
-                    gameObject.transform.GetChild(1).GetComponent<UILabel>().text = text5;
-                    string text6 = text2.Replace("num", num5.ToString());
-                    gameObject.transform.GetChild(2).GetComponent<UILabel>().text = text6;
-                    gameObject.transform.GetChild(3).name = text3;
+                    gameObject.transform.GetChild(1).GetComponent<UILabel>().text = sucaitext;
+                    string destext = des.Replace("num", num.ToString());
+                    gameObject.transform.GetChild(2).GetComponent<UILabel>().text = destext;
+                    gameObject.transform.GetChild(3).name = uid;
                     UIEventListener.Get(gameObject.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.jinjie);
-                    string text7 = "位置:";
-                    foreach (string text8 in array)
+                    string placetext = "位置:";
+                    foreach (string place in places)
                     {
-                        switch (text8)
+                        switch (place)
                         {
                            
                             case "1":
-                                text7 += "头部 ";
+                                placetext += "头部 ";
                                 break;
                             case "2":
-                                text7 += "左手 ";
+                                placetext += "左手 ";
                                 break;
                             case "3":
-                                text7 += "右手 ";
+                                placetext += "右手 ";
                                 break;
                             case "4":
-                                text7 += "胸部 ";
+                                placetext += "胸部 ";
                                 break;
                             case "5":
-                                text7 += "左腿 ";
+                                placetext += "左腿 ";
                                 break;
                             case "6":
-                                text7 += "右腿 ";
+                                placetext += "右腿 ";
                                 break;
                         }
                     }
-                    gameObject.transform.GetChild(4).GetComponent<UILabel>().text = text7;
+                    gameObject.transform.GetChild(4).GetComponent<UILabel>().text = placetext;
                 }
             }
         }
@@ -544,82 +544,82 @@ public partial class main : MonoBehaviour
     {
         foreach (JsonData je in this.factorylist)
         {
-            string text = je["uid"].ToString();
-            int num = 0;
-            if (text == go.name)
+            string uid = je["uid"].ToString();
+            int passnum = 0;
+            if (uid == go.name)
             {
-                int num2 = int.Parse(je["lv"].ToString());
-                string text2 = je["id"].ToString();
-                foreach (JsonData je2 in this.factoryolist)
+                int lv = int.Parse(je["lv"].ToString());
+                string myfactoryid = je["id"].ToString();
+                foreach (JsonData factoryinfo in this.factoryolist)
                 {
-                    string text3 = je2["id"].ToString();
-                    if (text2 == text3)
+                    string factoryid = factoryinfo["id"].ToString();
+                    if (myfactoryid == factoryid)
                     {
-                        int num3 = int.Parse(je2["maxlv"].ToString());
+                        int maxlv = int.Parse(factoryinfo["maxlv"].ToString());
                         // A part already at maxlv is refused before any cost lookup.
-                        if (num2 >= num3)
+                        if (lv >= maxlv)
                         {
                             this.tips("已升到最高", 0);
                             return;
                         }
-                        string[] array = je2["lv" + num2 + "sucai"].ToString().Split(new char[]
+                        string[] sucais = factoryinfo["lv" + lv + "sucai"].ToString().Split(new char[]
                         {
                             '&'
                         });
-                        string[] array2 = je2["lv" + num2 + "sucainum"].ToString().Split(new char[]
+                        string[] sucainums = factoryinfo["lv" + lv + "sucainum"].ToString().Split(new char[]
                         {
                             '&'
                         });
                         // First pass only checks the materials. Deduction happens in a second
                         // pass, so a shortfall on any material leaves all counts untouched.
-                        for (int i = 0; i < array.Length; i++)
+                        for (int i = 0; i < sucais.Length; i++)
                         {
-                            int num4 = int.Parse(array2[i]);
-                            int num5 = 0;
-                            foreach (JsonData je3 in this.itemlist)
+                            int sucainum = int.Parse(sucainums[i]);
+                            int havenum = 0;
+                            foreach (JsonData myitem in this.itemlist)
                             {
-                                if (array[i] == je3["id"].ToString())
+                                if (sucais[i] == myitem["id"].ToString())
                                 {
-                                    num5 = int.Parse(je3["num"].ToString());
+                                    havenum = int.Parse(myitem["num"].ToString());
                                 }
                             }
 
-                            if (num5 < num4)
+                            if (havenum < sucainum)
                             {
                                 this.tips("材料不足", 0);
                                 return;
                             }
-                            num++;
+                            passnum++;
                         }
 
-                        if (num >= 1)
+                        if (passnum >= 1)
                         {
                             playmusic(equipmp3);
-                            string[] array3 = je2["lv" + num2 + "sucai"].ToString().Split(new char[]
+                            string[] spendsucais = factoryinfo["lv" + lv + "sucai"].ToString().Split(new char[]
                             {
                                 '&'
                             });
-                            string[] array4 = je2["lv" + num2 + "sucainum"].ToString().Split(new char[]
+                            string[] spendsucainums = factoryinfo["lv" + lv + "sucainum"].ToString().Split(new char[]
                             {
                                 '&'
                             });
-                            for (int i = 0; i < array3.Length; i++)
+                            for (int i = 0; i < spendsucais.Length; i++)
                             {
-                                int num6 = int.Parse(array4[i]);
-                                foreach (JsonData je4 in this.itemlist)
+                                int sucainum = int.Parse(spendsucainums[i]);
+                                foreach (JsonData myitem in this.itemlist)
                                 {
-                                    if (array3[i] == je4["id"].ToString())
+                                    if (spendsucais[i] == myitem["id"].ToString())
                                     {
-                                        int num7 = int.Parse(je4["num"].ToString());
-                                        num7 -= num6;
-                                        je4["num"] = num7;
+                                        int havenum = int.Parse(myitem["num"].ToString());
+                                        havenum -= sucainum;
+                                        myitem["num"] = havenum;
                                     }
                                 }
                             }
                             // The level is stored as an int, so the next lookup builds keys such
                             // as "lv2sucai".
-                            num2++;
-                            je["lv"] = num2;
+                            lv++;
+                            je["lv"] = lv;
                             // The list is rebuilt while factorylist is being enumerated. Only a
                             // field of an entry changes and the list itself does not, so the loop
                             // can go on.
@@ -689,58 +689,58 @@ public partial class main : MonoBehaviour
             base.CancelInvoke("normalwakuangdoing");
             // Random.Range with ints excludes the upper bound, so this gives 2 or 3 ores plus the
             // getlifenum("6") bonus.
-            int num = Random.Range(2, 4) + this.getlifenum("6");
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
-            int num5 = 0;
-            for (int i = 0; i < num; i++)
+            int orenum = Random.Range(2, 4) + this.getlifenum("6");
+            int kaishinum = 0;
+            int yaoshinum = 0;
+            int huishinum = 0;
+            int lingshinum = 0;
+            for (int i = 0; i < orenum; i++)
             {
                 // Each ore is item 23, 24 or 25 with equal odds. One ore in 15 is replaced by item
                 // 26.
-                int num6 = Random.Range(0, 3);
+                int oretype = Random.Range(0, 3);
                 if (Random.Range(0, 15) == 0)
                 {
-                    num6 = 3;
+                    oretype = 3;
                 }
 
-                switch (num6)
+                switch (oretype)
                 {
                     case 0:
-                        num2++;
+                        kaishinum++;
                         break;
                     case 1:
-                        num3++;
+                        yaoshinum++;
                         break;
                     case 2:
-                        num4++;
+                        huishinum++;
                         break;
                     case 3:
-                        num5++;
+                        lingshinum++;
                         break;
                 }
             }
 
             string text = "获得";
-            if (num2 > 0)
+            if (kaishinum > 0)
             {
-                this.additem(23, num2);
-                text = text + "铠石" + num2+" ";
+                this.additem(23, kaishinum);
+                text = text + "铠石" + kaishinum+" ";
             }
-            if (num3 > 0)
+            if (yaoshinum > 0)
             {
-                this.additem(24, num3);
-                text = text + "耀石" + num3 + " ";
+                this.additem(24, yaoshinum);
+                text = text + "耀石" + yaoshinum + " ";
             }
-            if (num4 > 0)
+            if (huishinum > 0)
             {
-                this.additem(25, num4);
-                text = text + "辉石" + num4 + " ";
+                this.additem(25, huishinum);
+                text = text + "辉石" + huishinum + " ";
             }
-            if (num5 > 0)
+            if (lingshinum > 0)
             {
-                this.additem(26, num5);
-                text = text + "灵石" + num5 + " ";
+                this.additem(26, lingshinum);
+                text = text + "灵石" + lingshinum + " ";
             }
             
             this.tips(text, 1);
@@ -848,59 +848,59 @@ public partial class main : MonoBehaviour
             base.CancelInvoke("gaojiwakuangdoing");
             // Gives 5 to 9 ores plus the same bonus, and one ore in 8 becomes item 26, so rare
             // ores come more often than in a normal dig.
-            int num = Random.Range(5, 10) + this.getlifenum("6");
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
-            int num5 = 0;
-            for (int i = 0; i < num; i++)
+            int orenum = Random.Range(5, 10) + this.getlifenum("6");
+            int kaishinum = 0;
+            int yaoshinum = 0;
+            int huishinum = 0;
+            int lingshinum = 0;
+            for (int i = 0; i < orenum; i++)
             {
-                int num6 = Random.Range(0, 3);
+                int oretype = Random.Range(0, 3);
                 if (Random.Range(0, 8) == 0)
                 {
-                    num6 = 3;
+                    oretype = 3;
                 }
 
-                switch (num6)
+                switch (oretype)
                 {
                     case 0:
-                        num2++;
+                        kaishinum++;
                         break;
                     case 1:
-                        num3++;
+                        yaoshinum++;
                         break;
                     case 2:
-                        num4++;
+                        huishinum++;
                         break;
                     case 3:
-                        num5++;
+                        lingshinum++;
                         break;
                 }
             }
 
             string text = "获得";
-            if (num2 > 0)
+            if (kaishinum > 0)
             {
-                this.additem(23, num2);
-                text = text + "铠石" + num2 + " ";
+                this.additem(23, kaishinum);
+                text = text + "铠石" + kaishinum + " ";
             }
 
-            if (num3 > 0)
+            if (yaoshinum > 0)
             {
-                this.additem(24, num3);
-                text = text + "耀石" + num3 + " ";
+                this.additem(24, yaoshinum);
+                text = text + "耀石" + yaoshinum + " ";
             }
 
-            if (num4 > 0)
+            if (huishinum > 0)
             {
-                this.additem(25, num4);
-                text = text + "辉石" + num4 + " ";
+                this.additem(25, huishinum);
+                text = text + "辉石" + huishinum + " ";
             }
 
-            if (num5 > 0)
+            if (lingshinum > 0)
             {
-                this.additem(26, num5);
-                text = text + "灵石" + num5 + " ";
+                this.additem(26, lingshinum);
+                text = text + "灵石" + lingshinum + " ";
             }
 
             
@@ -951,13 +951,13 @@ public partial class main : MonoBehaviour
                     if (this.mypro.rebo[i] == je["uid"].ToString())
                     {
                         string a = je["id"].ToString();
-                        string text = je["lv"].ToString();
-                        foreach (JsonData je2 in this.factoryolist)
+                        string lv = je["lv"].ToString();
+                        foreach (JsonData factoryinfo in this.factoryolist)
                         {
-                            if (je2["id"].ToString() == a)
+                            if (factoryinfo["id"].ToString() == a)
                             {
-                                string text2 = je2["nick"].ToString();
-                                this.zhanjiitem[i].transform.GetChild(0).GetComponent<UILabel>().text = text2 + "lv" + text;
+                                string nick = factoryinfo["nick"].ToString();
+                                this.zhanjiitem[i].transform.GetChild(0).GetComponent<UILabel>().text = nick + "lv" + lv;
                             }
                         }
                     }
@@ -990,61 +990,61 @@ public partial class main : MonoBehaviour
         NGUITools.DestroyChildren(this.uilist["嵌入根"].transform);
         foreach (JsonData je in this.factoryolist)
         {
-            int num = int.Parse(je["id"].ToString());
-            string text = je["nick"].ToString();
-            string text2 = je["des"].ToString();
-            int num2 = int.Parse(je["maxlv"].ToString());
-            string[] array = je["place"].ToString().Split(new char[]
+            int factoryid = int.Parse(je["id"].ToString());
+            string nick = je["nick"].ToString();
+            string des = je["des"].ToString();
+            int maxlv = int.Parse(je["maxlv"].ToString());
+            string[] places = je["place"].ToString().Split(new char[]
             {
                 '&'
             });
-            foreach (JsonData je2 in this.factorylist)
+            foreach (JsonData myfactory in this.factorylist)
             {
-                string text3 = je2["uid"].ToString();
-                int num3 = int.Parse(je2["id"].ToString());
-                string text4 = je2["lv"].ToString();
-                if (num == num3)
+                string uid = myfactory["uid"].ToString();
+                int myfactoryid = int.Parse(myfactory["id"].ToString());
+                string lv = myfactory["lv"].ToString();
+                if (factoryid == myfactoryid)
                 {
                     GameObject gameObject = Instantiate(this.qianrum, this.uilist["嵌入根"].transform);
-                    gameObject.transform.GetChild(0).GetComponent<UILabel>().text = text+"lv"+text4;
-                    int num4 = int.Parse(je["lv" + text4 + "num"].ToString());
-                    string text5 = text2.Replace("num", num4.ToString());
-                    gameObject.transform.GetChild(2).GetComponent<UILabel>().text = text5;
-                    gameObject.transform.GetChild(3).name = text3;
+                    gameObject.transform.GetChild(0).GetComponent<UILabel>().text = nick+"lv"+lv;
+                    int num = int.Parse(je["lv" + lv + "num"].ToString());
+                    string destext = des.Replace("num", num.ToString());
+                    gameObject.transform.GetChild(2).GetComponent<UILabel>().text = destext;
+                    gameObject.transform.GetChild(3).name = uid;
                     UIEventListener.Get(gameObject.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.qianru2);
                     List<string> list = new List<string>();
-                    foreach (string item in array)
+                    foreach (string item in places)
                     {
                         list.Add(item);
                     }
-                    string text6 = "位置:";
-                    foreach (string text7 in array)
+                    string placetext = "位置:";
+                    foreach (string place in places)
                     {
-                        switch (text7)
+                        switch (place)
                         {
                          
                             case "1":
-                                text6 += "头部 ";
+                                placetext += "头部 ";
                                 break;
                             case "2":
-                                text6 += "左手 ";
+                                placetext += "左手 ";
                                 break;
                             case "3":
-                                text6 += "右手 ";
+                                placetext += "右手 ";
                                 break;
                             case "4":
-                                text6 += "胸部 ";
+                                placetext += "胸部 ";
                                 break;
                             case "5":
-                                text6 += "左腿 ";
+                                placetext += "左腿 ";
                                 break;
                             case "6":
-                                text6 += "右腿 ";
+                                placetext += "右腿 ";
                                 break;
                         }
                     }
 
-                    gameObject.transform.GetChild(1).GetComponent<UILabel>().text = text6;
+                    gameObject.transform.GetChild(1).GetComponent<UILabel>().text = placetext;
                     // A row is removed when its part's place list lacks this slot. It is also
                     // removed when the part's uid already sits in any slot, so one part can never
                     // fill two slots.
@@ -1054,9 +1054,9 @@ public partial class main : MonoBehaviour
                         this.uilist["嵌入根"].GetComponent<UITable>().Reposition();
                     }
                  
-                    foreach (string text8 in this.mypro.rebo)
+                    foreach (string slotuid in this.mypro.rebo)
                     {
-                        if (text8 == text3)
+                        if (slotuid == uid)
                         {
                             DestroyImmediate(gameObject);
                             this.uilist["嵌入根"].GetComponent<UITable>().Reposition();
@@ -1123,7 +1123,7 @@ public partial class main : MonoBehaviour
         // The core-11 percentage applies only to base plus equipment attack, not to attack from
         // parts added later. For example, 200 attack with core 11 at 10 gives 220 before part 1 is
         // added.
-        this.zhanjipro.atk += Mathf.FloorToInt((float) this.zhanjipro.atk * (this.getcorenum("11") / 100f));
+        this.zhanjipro.atk += Mathf.FloorToInt(this.zhanjipro.atk * (this.getcorenum("11") / 100f));
         this.zhanjipro.def = this.mypro.bdef + this.mypro.edef;
         this.zhanjipro.bhp = this.mypro.bhp + this.mypro.ehp;
         this.zhanjipro.huifu = 0;
@@ -1145,14 +1145,14 @@ public partial class main : MonoBehaviour
                 if (uid == je["uid"].ToString())
                 {
                     string a = je["id"].ToString();
-                    string text = je["lv"].ToString();
-                    foreach (JsonData je2 in this.factoryolist)
+                    string lv = je["lv"].ToString();
+                    foreach (JsonData factoryinfo in this.factoryolist)
                     {
-                        if (a == je2["id"].ToString())
+                        if (a == factoryinfo["id"].ToString())
                         {
                             // The part's stat is read from the "lv{level}num" key of its
                             // definition. Part ids 1 to 13 each feed one stat.
-                            int num = int.Parse(je2["lv" + text + "num"].ToString());
+                            int num = int.Parse(factoryinfo["lv" + lv + "num"].ToString());
                             if (a == "1")
                             {
                                 this.zhanjipro.atk += num;
