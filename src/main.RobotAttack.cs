@@ -86,7 +86,7 @@ public partial class main : MonoBehaviour
                 if (breachStatus["nick"].ToString() == "爆破")
                 {
                     int breachPercent = int.Parse(breachStatus["ceng"].ToString()) * (5 + this.getequipnum("22"));
-                    defence -= Mathf.FloorToInt((float)defence * ((float)breachPercent / 100f));
+                    defence -= Mathf.FloorToInt(defence * (breachPercent / 100f));
                 }
             }
             GameObject message = Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
@@ -110,7 +110,7 @@ public partial class main : MonoBehaviour
                 {
                     // zhongshang is a percent bonus. Example: 50 damage with zhongshang 20 gives
                     // floor(50 * 1.2) = 60.
-                    damage = Mathf.FloorToInt((float)damage * (1f + (float)this.zhanjipro.zhongshang / 100f));
+                    damage = Mathf.FloorToInt(damage * (1f + this.zhanjipro.zhongshang / 100f));
                 }
                 bool isCrit = false;
                 // Like dodge, this uses <, so baoji is the exact crit percent.
@@ -119,7 +119,7 @@ public partial class main : MonoBehaviour
                     isCrit = true;
                     // baoshang is the total crit multiplier in percent, not a bonus. Example: 150
                     // turns 60 into 90, and a value under 100 lowers damage.
-                    damage = Mathf.FloorToInt((float)damage * ((float)this.zhanjipro.baoshang / 100f));
+                    damage = Mathf.FloorToInt(damage * (this.zhanjipro.baoshang / 100f));
                 }
                 bool canHurt = true;
                 // "圣盾" sets canHurt but zeroes damage only after the halving below. The final
@@ -136,7 +136,7 @@ public partial class main : MonoBehaviour
                     // Each "黑暗圣盾" entry halves again, with flooring. Example: 91 becomes 45.
                     if (darkShieldStatus["nick"].ToString() == "黑暗圣盾")
                     {
-                        damage = Mathf.FloorToInt((float)damage / 2f);
+                        damage = Mathf.FloorToInt(damage / 2f);
                     }
                 }
                 if (!canHurt)
@@ -201,7 +201,7 @@ public partial class main : MonoBehaviour
                     if (missileBreachStatus["nick"].ToString() == "爆破")
                     {
                         int missileBreachPercent = int.Parse(missileBreachStatus["ceng"].ToString()) * (5 + this.getequipnum("22"));
-                        missileDefence -= Mathf.FloorToInt((float)missileDefence * ((float)missileBreachPercent / 100f));
+                        missileDefence -= Mathf.FloorToInt(missileDefence * (missileBreachPercent / 100f));
                     }
                 }
                 GameObject missileMessage = Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
@@ -223,13 +223,13 @@ public partial class main : MonoBehaviour
                     }
                     if (this.zhanjipro.zhongshang > 0)
                     {
-                        missileDamage = Mathf.FloorToInt((float)missileDamage * (1f + (float)this.zhanjipro.zhongshang / 100f));
+                        missileDamage = Mathf.FloorToInt(missileDamage * (1f + this.zhanjipro.zhongshang / 100f));
                     }
                     bool missileCrit = false;
                     if (Random.Range(0, 100) < this.zhanjipro.baoji)
                     {
                         missileCrit = true;
-                        missileDamage = Mathf.FloorToInt((float)missileDamage * ((float)this.zhanjipro.baoshang / 100f));
+                        missileDamage = Mathf.FloorToInt(missileDamage * (this.zhanjipro.baoshang / 100f));
                     }
                     bool missileCanHurt = true;
                     foreach (JsonData missileShieldStatus in missileTarget.status)
@@ -243,7 +243,7 @@ public partial class main : MonoBehaviour
                     {
                         if (missileDarkShieldStatus["nick"].ToString() == "黑暗圣盾")
                         {
-                            missileDamage = Mathf.FloorToInt((float)missileDamage / 2f);
+                            missileDamage = Mathf.FloorToInt(missileDamage / 2f);
                         }
                     }
                     if (!missileCanHurt)
