@@ -141,10 +141,10 @@ public partial class main : MonoBehaviour
             missChance += this.zhanjipro.ganrao;
         }
         // Each smoke entry on the attacker adds its own bonus, so two smoke entries count twice.
-        foreach (JsonData jsonData in item.status)
+        foreach (JsonData status in item.status)
         {
-            string text = ((object)jsonData["nick"]).ToString();
-            if (text == "烟雾")
+            string nick = status["nick"].ToString();
+            if (nick == "烟雾")
             {
                 missChance += 10 + this.getcorenum("13");
             }
@@ -154,7 +154,7 @@ public partial class main : MonoBehaviour
         // Enemy 62 ignores half the player's defense. For example, a defense of 25 becomes 12.
         if (item.id == 62)
         {
-            defense = Mathf.FloorToInt((float)defense / 2f);
+            defense = Mathf.FloorToInt(defense / 2f);
         }
         bool isCrit = false;
         // Enemy 66 always has a 30 crit chance. The assignment changes the item passed in, not the
@@ -175,7 +175,7 @@ public partial class main : MonoBehaviour
             {
                 // A normal crit adds half the attack, rounded down: 15 becomes 22. Enemy 66
                 // doubles it instead: 15 becomes 30.
-                attack += Mathf.FloorToInt((float)attack * 0.5f);
+                attack += Mathf.FloorToInt(attack * 0.5f);
             }
             isCrit = true;
         }
@@ -195,7 +195,7 @@ public partial class main : MonoBehaviour
             {
                 damage = 0;
             }
-            damage = Mathf.FloorToInt((1f - (float)this.zhanjipro.hudun / 100f) * (float)damage);
+            damage = Mathf.FloorToInt((1f - this.zhanjipro.hudun / 100f) * damage);
             // The craft's hp can go below 0 here. battleclose later raises it back to 0.
             this.zhanjipro.hp -= damage;
             GameObject msg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
@@ -232,7 +232,7 @@ public partial class main : MonoBehaviour
                 // Lifesteal from the craft: zhiliao percent of the damage the craft took heals the
                 // player, rounded down. For example, 30 damage at 20 gives 6 hp. No cap against
                 // max hp is applied here.
-                int heal = Mathf.FloorToInt((float)damage * (float)this.zhanjipro.zhiliao / 100f);
+                int heal = Mathf.FloorToInt((float)damage * this.zhanjipro.zhiliao / 100f);
                 this.mypro.hp += heal;
                 UILabel healLabel = msg.GetComponent<UILabel>();
                 healLabel.text = string.Concat(new object[]
@@ -300,10 +300,10 @@ public partial class main : MonoBehaviour
             // itself is not changed until after the loop.
             foreach (JsonData status in item.status)
             {
-                if (((object)status["nick"]).ToString() == "冻伤")
+                if (status["nick"].ToString() == "冻伤")
                 {
                     hasFrostbite = true;
-                    int layers = int.Parse(((object)status["ceng"]).ToString());
+                    int layers = int.Parse(status["ceng"].ToString());
                     status["ceng"] = layers + 1;
                     frostMsg.GetComponent<UILabel>().text = item.nick + "冻伤层数+1";
                 }
@@ -324,37 +324,37 @@ public partial class main : MonoBehaviour
             int counterAtk = this.mypro.batk + this.mypro.eatk + this.mypro.satk;
             foreach (JsonData status in this.mypro.status)
             {
-                if (((object)status["nick"]).ToString() == "阴阳")
+                if (status["nick"].ToString() == "阴阳")
                 {
                     counterAtk = defense;
                 }
             }
             foreach (JsonData status in this.mypro.status)
             {
-                if (((object)status["nick"]).ToString() == "攻击强化")
+                if (status["nick"].ToString() == "攻击强化")
                 {
                     if (this.getcorelv("7") > 0)
                     {
                         // The attack boost is 10% of base attack, plus core 7's bonus percent once
                         // core 7 is unlocked. For example, batk 100 with core 7 at 5 gives +15.
-                        counterAtk += Mathf.FloorToInt((float)this.mypro.batk * (0.1f + (float)this.getcorenum("7") / 100f));
+                        counterAtk += Mathf.FloorToInt(this.mypro.batk * (0.1f + this.getcorenum("7") / 100f));
                     }
                     else
                     {
-                        counterAtk += Mathf.FloorToInt((float)this.mypro.batk * 0.1f);
+                        counterAtk += Mathf.FloorToInt(this.mypro.batk * 0.1f);
                     }
                 }
             }
             foreach (JsonData status in this.mypro.status)
             {
-                if (((object)status["nick"]).ToString() == "冰冻")
+                if (status["nick"].ToString() == "冰冻")
                 {
                     canCounter = false;
                 }
             }
             foreach (JsonData status in this.mypro.status)
             {
-                if (((object)status["nick"]).ToString() == "时停")
+                if (status["nick"].ToString() == "时停")
                 {
                     canCounter = false;
                 }
@@ -367,13 +367,13 @@ public partial class main : MonoBehaviour
                 int enemyDef = item.bdef + item.sdef;
                 foreach (JsonData status in item.status)
                 {
-                    if (((object)status["nick"]).ToString() == "爆破")
+                    if (status["nick"].ToString() == "爆破")
                     {
                         // Each blast layer removes (5 + equipment-22 value)% of the enemy's
                         // defense, and this compounds over several blast entries. For example, 2
                         // layers at 5 on defense 40 remove 4, leaving 36.
-                        int reduction = int.Parse(((object)status["ceng"]).ToString()) * (5 + this.getequipnum("22"));
-                        enemyDef -= Mathf.FloorToInt((float)enemyDef * ((float)reduction / 100f));
+                        int reduction = int.Parse(status["ceng"].ToString()) * (5 + this.getequipnum("22"));
+                        enemyDef -= Mathf.FloorToInt(enemyDef * (reduction / 100f));
                     }
                 }
                 int counterDamage = counterAtk - enemyDef;
@@ -429,18 +429,18 @@ public partial class main : MonoBehaviour
             while (enumerator.MoveNext())
             {
                 JsonData bulletInfo = enumerator.Current;
-                int id = int.Parse(((object)bulletInfo["id"]).ToString());
-                string nick = ((object)bulletInfo["nick"]).ToString();
-                string des = ((object)bulletInfo["des"]).ToString();
-                float pro = float.Parse(((object)bulletInfo["pro"]).ToString());
+                int id = int.Parse(bulletInfo["id"].ToString());
+                string nick = bulletInfo["nick"].ToString();
+                string des = bulletInfo["des"].ToString();
+                float pro = float.Parse(bulletInfo["pro"].ToString());
                 // These parses keep only the check that the fields are numeric; the results are
                 // not used.
-                int.Parse(((object)bulletInfo["mingzhong"]).ToString());
-                int.Parse(((object)bulletInfo["huixin"]).ToString());
+                int.Parse(bulletInfo["mingzhong"].ToString());
+                int.Parse(bulletInfo["huixin"].ToString());
                 foreach (JsonData owned in this.zidanlist)
                 {
-                    int ownedId = int.Parse(((object)owned["id"]).ToString());
-                    int count = int.Parse(((object)owned["num"]).ToString());
+                    int ownedId = int.Parse(owned["id"].ToString());
+                    int count = int.Parse(owned["num"].ToString());
                     if (id == 1)
                     {
                         // Bullet id 1 always shows a count of 99, whatever its stored num is.
@@ -487,9 +487,9 @@ public partial class main : MonoBehaviour
         int count = 0;
         foreach (JsonData owned in this.zidanlist)
         {
-            if (((object)owned["id"]).ToString() == this.mypro.zidannum.ToString())
+            if (owned["id"].ToString() == this.mypro.zidannum.ToString())
             {
-                count = int.Parse(((object)owned["num"]).ToString());
+                count = int.Parse(owned["num"].ToString());
             }
         }
         this.uilist["切换面板"].SetActive(false);
@@ -506,9 +506,9 @@ public partial class main : MonoBehaviour
         float result = 0f;
         foreach (JsonData bulletInfo in this.zidanolist)
         {
-            if (((object)bulletInfo["id"]).ToString() == this.mypro.zidannum.ToString())
+            if (bulletInfo["id"].ToString() == this.mypro.zidannum.ToString())
             {
-                int pro = int.Parse(((object)bulletInfo["pro"]).ToString());
+                int pro = int.Parse(bulletInfo["pro"].ToString());
                 if (this.mypro.zidannum == 2 || this.mypro.zidannum == 18 || this.mypro.zidannum == 13)
                 {
                     pro += this.getcorenum("1");
@@ -525,7 +525,7 @@ public partial class main : MonoBehaviour
                 {
                     pro += this.getcorenum("12");
                 }
-                return (float)pro / 100f;
+                return pro / 100f;
             }
         }
         return result;
@@ -580,7 +580,7 @@ public partial class main : MonoBehaviour
                     {
                         Enemypro leader = default(Enemypro);
                         leader = this.enemyprolist[0];
-                        leader.batk += Mathf.FloorToInt((float)leader.batk * 0.2f);
+                        leader.batk += Mathf.FloorToInt(leader.batk * 0.2f);
                         this.enemyprolist[0] = leader;
                         UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform)
                             .GetComponent<UILabel>().text = "悉达多涅槃时，觉悟了攻击上升";
@@ -591,7 +591,7 @@ public partial class main : MonoBehaviour
                     {
                         Enemypro leader = default(Enemypro);
                         leader = this.enemyprolist[0];
-                        leader.bdef += Mathf.FloorToInt((float)leader.bdef * 0.2f);
+                        leader.bdef += Mathf.FloorToInt(leader.bdef * 0.2f);
                         this.enemyprolist[0] = leader;
                         UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform)
                             .GetComponent<UILabel>().text = "耶稣临死时，觉悟了防御上升";
@@ -603,7 +603,7 @@ public partial class main : MonoBehaviour
                         bool revived = false;
                         foreach (JsonData status in this.enemyprolist[i].status)
                         {
-                            if (((object)status["nick"]).ToString() == "复活")
+                            if (status["nick"].ToString() == "复活")
                             {
                                 revived = true;
                             }
@@ -643,16 +643,16 @@ public partial class main : MonoBehaviour
         // Both loops walk backwards so that RemoveAt does not skip the next entry.
         for (int i = this.mypro.status.Count - 1; i >= 0; i--)
         {
-            int remaining = int.Parse(((object)this.mypro.status[i]["num"]).ToString());
+            int remaining = int.Parse(this.mypro.status[i]["num"].ToString());
             remaining--;
             print(remaining);
             this.mypro.status[i]["num"] = remaining;
             if (remaining <= 0)
             {
-                string text = ((object)this.mypro.status[i]["nick"]).ToString();
+                string nick = this.mypro.status[i]["nick"].ToString();
                 // When Doom Sound runs out, the battle is lost. The return skips the rest of this
                 // method, so cantouch stays false.
-                if (text == "毁灭之音")
+                if (nick == "毁灭之音")
                 {
                     base.Invoke("battlelose", 1f);
                     UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
@@ -667,12 +667,12 @@ public partial class main : MonoBehaviour
         {
             for (int k = this.enemyprolist[j].status.Count - 1; k >= 0; k--)
             {
-                int remaining = int.Parse(((object)this.enemyprolist[j].status[k]["num"]).ToString());
+                int remaining = int.Parse(this.enemyprolist[j].status[k]["num"].ToString());
                 remaining--;
                 this.enemyprolist[j].status[k]["num"] = remaining;
                 // Enemy 127 returns to full hp every round that it has a petrify status, not only
                 // when the status ends.
-                if (this.enemyprolist[j].id == 127 && ((object)this.enemyprolist[j].status[k]["nick"]).ToString() == "石化")
+                if (this.enemyprolist[j].id == 127 && this.enemyprolist[j].status[k]["nick"].ToString() == "石化")
                 {
                     Enemypro enemypro = default(Enemypro);
                     enemypro = this.enemyprolist[j];
@@ -730,25 +730,25 @@ public partial class main : MonoBehaviour
         this.isbattle = false;
         this.playmusic(this.vatorymp3);
         int nextJuben = -1;
-        foreach (JsonData jsonData in this.enemyolist)
+        foreach (JsonData enemyInfo in this.enemyolist)
         {
-            string text = ((object)jsonData["id"]).ToString();
+            string id = enemyInfo["id"].ToString();
             foreach (Enemypro enemypro in this.enemyprolist)
             {
-                if (text == enemypro.id.ToString())
+                if (id == enemypro.id.ToString())
                 {
-                    string dropType = ((object)jsonData["diaoluotype"]).ToString();
-                    string[] array = ((object)jsonData["diaoluo"]).ToString().Split(new char[]
+                    string dropType = enemyInfo["diaoluotype"].ToString();
+                    string[] drops = enemyInfo["diaoluo"].ToString().Split(new char[]
                     {
                         '&'
                     });
                     // The drop field is "min&max". Unity's int Range leaves out max, so "2&5"
                     // gives 2 to 4, and equal bounds give min.
-                    int amount = UnityEngine.Random.Range(int.Parse(array[0]), int.Parse(array[1]));
-                    string diao = ((object)jsonData["diaonick"]).ToString();
+                    int amount = UnityEngine.Random.Range(int.Parse(drops[0]), int.Parse(drops[1]));
+                    string diao = enemyInfo["diaonick"].ToString();
                     // The last matching enemy sets the next story script. It stays -1 if no enemy
                     // entry matches.
-                    nextJuben = int.Parse(((object)jsonData["juben"]).ToString());
+                    nextJuben = int.Parse(enemyInfo["juben"].ToString());
                     if (dropType == "money")
                     {
                         this.mypro.money += amount;
@@ -762,9 +762,9 @@ public partial class main : MonoBehaviour
                         string itemName = "";
                         foreach (JsonData itemInfo in this.itemolist)
                         {
-                            if (diao == ((object)itemInfo["id"]).ToString())
+                            if (diao == itemInfo["id"].ToString())
                             {
-                                itemName = ((object)itemInfo["nick"]).ToString();
+                                itemName = itemInfo["nick"].ToString();
                             }
                         }
                         bool bonus = false;
@@ -776,11 +776,11 @@ public partial class main : MonoBehaviour
                             bonus = true;
                         }
                         this.additem(int.Parse(diao), amount);
-                        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
-                        gameObject.GetComponent<UILabel>().text = "战斗胜利,获得【" + itemName + "】*" + amount;
+                        GameObject itemMsg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
+                        itemMsg.GetComponent<UILabel>().text = "战斗胜利,获得【" + itemName + "】*" + amount;
                         if (bonus)
                         {
-                            gameObject.GetComponent<UILabel>().text += ",额外获得1";
+                            itemMsg.GetComponent<UILabel>().text += ",额外获得1";
                         }
                         this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                     }
@@ -789,9 +789,9 @@ public partial class main : MonoBehaviour
                         string foodName = "";
                         foreach (JsonData foodInfo in this.foodolist)
                         {
-                            if (diao == ((object)foodInfo["id"]).ToString())
+                            if (diao == foodInfo["id"].ToString())
                             {
-                                foodName = ((object)foodInfo["nick"]).ToString();
+                                foodName = foodInfo["nick"].ToString();
                             }
                         }
                         bool bonus = false;
@@ -814,9 +814,9 @@ public partial class main : MonoBehaviour
                         string bulletName = "";
                         foreach (JsonData bulletInfo in this.zidanolist)
                         {
-                            if (diao == ((object)bulletInfo["id"]).ToString())
+                            if (diao == bulletInfo["id"].ToString())
                             {
-                                bulletName = ((object)bulletInfo["nick"]).ToString();
+                                bulletName = bulletInfo["nick"].ToString();
                             }
                         }
                         this.addzidan(int.Parse(diao), amount);
@@ -826,75 +826,75 @@ public partial class main : MonoBehaviour
                     }
                     // Achievement progress is saved for each defeated enemy id found in these
                     // groups.
-                    if (text == "8" || text == "101" || text == "42")
+                    if (id == "8" || id == "101" || id == "42")
                     {
                         this.savecj("cj7", 1);
                     }
-                    if (text == "21" || text == "22" || text == "23" || text == "24" || text == "25" || text == "140")
+                    if (id == "21" || id == "22" || id == "23" || id == "24" || id == "25" || id == "140")
                     {
                         this.savecj("cj8", 1);
                     }
-                    if (text == "9" || text == "10" || text == "11" || text == "12")
+                    if (id == "9" || id == "10" || id == "11" || id == "12")
                     {
                         this.savecj("cj9", 1);
                     }
-                    List<int> list = new List<int>();
-                    list.Add(48);
-                    list.Add(50);
-                    list.Add(74);
-                    list.Add(71);
-                    list.Add(75);
-                    list.Add(77);
-                    list.Add(181);
-                    list.Add(182);
-                    list.Add(183);
-                    list.Add(184);
-                    list.Add(187);
-                    list.Add(189);
-                    list.Add(190);
-                    list.Add(191);
-                    list.Add(192);
-                    if (list.Contains(int.Parse(text)))
+                    List<int> cj11EnemyIds = new List<int>();
+                    cj11EnemyIds.Add(48);
+                    cj11EnemyIds.Add(50);
+                    cj11EnemyIds.Add(74);
+                    cj11EnemyIds.Add(71);
+                    cj11EnemyIds.Add(75);
+                    cj11EnemyIds.Add(77);
+                    cj11EnemyIds.Add(181);
+                    cj11EnemyIds.Add(182);
+                    cj11EnemyIds.Add(183);
+                    cj11EnemyIds.Add(184);
+                    cj11EnemyIds.Add(187);
+                    cj11EnemyIds.Add(189);
+                    cj11EnemyIds.Add(190);
+                    cj11EnemyIds.Add(191);
+                    cj11EnemyIds.Add(192);
+                    if (cj11EnemyIds.Contains(int.Parse(id)))
                     {
                         this.savecj("cj11", 1);
                     }
-                    if (text == "214")
+                    if (id == "214")
                     {
                         this.savecj("cj12", 1);
                     }
-                    List<int> list2 = new List<int>();
-                    list2.Add(46);
-                    list2.Add(47);
-                    list2.Add(51);
-                    list2.Add(52);
-                    list2.Add(76);
-                    list2.Add(88);
-                    list2.Add(103);
-                    list2.Add(119);
-                    list2.Add(126);
-                    list2.Add(127);
-                    list2.Add(129);
-                    list2.Add(133);
-                    list2.Add(134);
-                    list2.Add(139);
-                    list2.Add(147);
-                    list2.Add(150);
-                    list2.Add(151);
-                    list2.Add(154);
-                    list2.Add(161);
-                    list2.Add(172);
-                    list2.Add(173);
-                    list2.Add(176);
-                    list2.Add(185);
-                    list2.Add(186);
-                    list2.Add(188);
-                    list2.Add(195);
-                    list2.Add(196);
-                    if (list2.Contains(int.Parse(text)))
+                    List<int> cj13EnemyIds = new List<int>();
+                    cj13EnemyIds.Add(46);
+                    cj13EnemyIds.Add(47);
+                    cj13EnemyIds.Add(51);
+                    cj13EnemyIds.Add(52);
+                    cj13EnemyIds.Add(76);
+                    cj13EnemyIds.Add(88);
+                    cj13EnemyIds.Add(103);
+                    cj13EnemyIds.Add(119);
+                    cj13EnemyIds.Add(126);
+                    cj13EnemyIds.Add(127);
+                    cj13EnemyIds.Add(129);
+                    cj13EnemyIds.Add(133);
+                    cj13EnemyIds.Add(134);
+                    cj13EnemyIds.Add(139);
+                    cj13EnemyIds.Add(147);
+                    cj13EnemyIds.Add(150);
+                    cj13EnemyIds.Add(151);
+                    cj13EnemyIds.Add(154);
+                    cj13EnemyIds.Add(161);
+                    cj13EnemyIds.Add(172);
+                    cj13EnemyIds.Add(173);
+                    cj13EnemyIds.Add(176);
+                    cj13EnemyIds.Add(185);
+                    cj13EnemyIds.Add(186);
+                    cj13EnemyIds.Add(188);
+                    cj13EnemyIds.Add(195);
+                    cj13EnemyIds.Add(196);
+                    if (cj13EnemyIds.Contains(int.Parse(id)))
                     {
                         this.savecj("cj13", 1);
                     }
-                    if (text == "50")
+                    if (id == "50")
                     {
                         this.savecj("cj14", 1);
                     }
@@ -963,13 +963,13 @@ public partial class main : MonoBehaviour
         this.uilist["切换"].gameObject.SetActive(false);
         this.uilist["吸收"].gameObject.SetActive(false);
         this.isbattle = false;
-        foreach (JsonData jsonData in this.enemyolist)
+        foreach (JsonData enemyInfo in this.enemyolist)
         {
-            string text = ((object)jsonData["id"]).ToString();
+            string id = enemyInfo["id"].ToString();
             // Only the leader at index 0 is checked. Losing a story fight (juben not -1) plays a
             // fixed defeat script that depends on difficulty.
             Enemypro enemypro = this.enemyprolist[0];
-            if (enemypro.id.ToString() == text && int.Parse(((object)jsonData["juben"]).ToString()) != -1)
+            if (enemypro.id.ToString() == id && int.Parse(enemyInfo["juben"].ToString()) != -1)
             {
                 if (this.mydata.nandu < 4)
                 {
@@ -993,7 +993,7 @@ public partial class main : MonoBehaviour
         {
             while (enumerator.MoveNext())
             {
-                if (((object)enumerator.Current["nick"]).ToString() == "逃跑")
+                if (enumerator.Current["nick"].ToString() == "逃跑")
                 {
                     UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                         "但逃跑失败";
@@ -1027,15 +1027,15 @@ public partial class main : MonoBehaviour
         }
         this.playmusic(this.taopaomp3);
         NGUITools.DestroyChildren(this.uilist["战斗消息根"].transform);
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm,
+        GameObject escapeMsg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm,
             this.uilist["战斗消息根"].transform);
         foreach (JsonData status in this.mypro.status)
         {
             // Each disabling status gives its own 50% chance to fail and hands the turn to the
             // enemy. Several such statuses stack the chances.
-            if (((object)status["nick"]).ToString() == "眩晕" && UnityEngine.Random.Range(1, 101) <= 50)
+            if (status["nick"].ToString() == "眩晕" && UnityEngine.Random.Range(1, 101) <= 50)
             {
-                gameObject.GetComponent<UILabel>().text = "眩晕了，逃跑失败";
+                escapeMsg.GetComponent<UILabel>().text = "眩晕了，逃跑失败";
                 base.Invoke("enemyattack", 0.7f);
                 this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                 this.cantouch = false;
@@ -1044,9 +1044,9 @@ public partial class main : MonoBehaviour
         }
         foreach (JsonData status in this.mypro.status)
         {
-            if (((object)status["nick"]).ToString() == "麻痹" && UnityEngine.Random.Range(1, 101) <= 50)
+            if (status["nick"].ToString() == "麻痹" && UnityEngine.Random.Range(1, 101) <= 50)
             {
-                gameObject.GetComponent<UILabel>().text = "麻痹了，逃跑失败";
+                escapeMsg.GetComponent<UILabel>().text = "麻痹了，逃跑失败";
                 base.Invoke("enemyattack", 0.7f);
                 this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                 this.cantouch = false;
@@ -1055,9 +1055,9 @@ public partial class main : MonoBehaviour
         }
         foreach (JsonData status in this.mypro.status)
         {
-            if (((object)status["nick"]).ToString() == "电晕" && UnityEngine.Random.Range(1, 101) <= 50)
+            if (status["nick"].ToString() == "电晕" && UnityEngine.Random.Range(1, 101) <= 50)
             {
-                gameObject.GetComponent<UILabel>().text = "电晕了，逃跑失败";
+                escapeMsg.GetComponent<UILabel>().text = "电晕了，逃跑失败";
                 base.Invoke("enemyattack", 0.7f);
                 this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                 this.cantouch = false;
@@ -1066,9 +1066,9 @@ public partial class main : MonoBehaviour
         }
         foreach (JsonData status in this.mypro.status)
         {
-            if (((object)status["nick"]).ToString() == "冰冻" && UnityEngine.Random.Range(1, 101) <= 50)
+            if (status["nick"].ToString() == "冰冻" && UnityEngine.Random.Range(1, 101) <= 50)
             {
-                gameObject.GetComponent<UILabel>().text = "冻住了，逃跑失败";
+                escapeMsg.GetComponent<UILabel>().text = "冻住了，逃跑失败";
                 base.Invoke("enemyattack", 0.7f);
                 this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                 this.cantouch = false;
@@ -1079,13 +1079,13 @@ public partial class main : MonoBehaviour
         // raises escape by 10 plus core 10, capped at 100, so fleeing gets easier.
         if (UnityEngine.Random.Range(0, 100) < this.enemyprolist[0].escape + this.mypro.etaopao)
         {
-            gameObject.GetComponent<UILabel>().text =
+            escapeMsg.GetComponent<UILabel>().text =
                 "逃跑成功";
             base.StartCoroutine("escapesuccess");
         }
         else
         {
-            gameObject.GetComponent<UILabel>().text = "逃跑失败";
+            escapeMsg.GetComponent<UILabel>().text = "逃跑失败";
             Enemypro enemypro = default(Enemypro);
             enemypro = this.enemyprolist[0];
             enemypro.escape += 10 + this.getcorenum("10");
