@@ -448,28 +448,28 @@ public partial class main : MonoBehaviour
                     }
                     if (id == ownedId)
                     {
-                        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.zidanm, this.uilist["切换根"].transform);
-                        gameObject.transform.GetChild(0).GetComponent<UILabel>().text = nick;
-                        gameObject.transform.GetChild(1).GetComponent<UILabel>().text = "攻击系数:" + pro / 100f;
-                        gameObject.transform.GetChild(2).GetComponent<UILabel>().text = des;
-                        gameObject.transform.GetChild(3).name = id.ToString();
+                        GameObject bulletRow = Instantiate(this.zidanm, this.uilist["切换根"].transform);
+                        bulletRow.transform.GetChild(0).GetComponent<UILabel>().text = nick;
+                        bulletRow.transform.GetChild(1).GetComponent<UILabel>().text = "攻击系数:" + pro / 100f;
+                        bulletRow.transform.GetChild(2).GetComponent<UILabel>().text = des;
+                        bulletRow.transform.GetChild(3).name = id.ToString();
                         // The bullet already loaded shows as loaded and gets no click handler, so
                         // it cannot be reloaded.
                         if (id == this.mypro.zidannum)
                         {
-                            gameObject.transform.GetChild(3).GetComponent<UILabel>().text = "已装填";
+                            bulletRow.transform.GetChild(3).GetComponent<UILabel>().text = "已装填";
                         }
                         else
                         {
-                            gameObject.transform.GetChild(3).GetComponent<UILabel>().text = "装填";
+                            bulletRow.transform.GetChild(3).GetComponent<UILabel>().text = "装填";
                             // The button object is named after the bullet id, so charge can tell
                             // which bullet was picked.
-                            UIEventListener.Get(gameObject.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.charge);
+                            UIEventListener.Get(bulletRow.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.charge);
                         }
-                        gameObject.transform.GetChild(4).GetComponent<UILabel>().text = "数量:" + count;
+                        bulletRow.transform.GetChild(4).GetComponent<UILabel>().text = "数量:" + count;
                         if (count == 0)
                         {
-                            gameObject.transform.GetChild(4).GetComponent<UILabel>().color = new Color32(178, 178, 178, byte.MaxValue);
+                            bulletRow.transform.GetChild(4).GetComponent<UILabel>().color = new Color32(178, 178, 178, byte.MaxValue);
                         }
                     }
                 }
@@ -1168,18 +1168,18 @@ public partial class main : MonoBehaviour
         int gained = UnityEngine.Random.Range(1, 4);
         this.mypro.soul += gained;
         this.updatemyproshow();
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
+        GameObject absorbMsg = Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform);
         if (gained == 1)
         {
-            gameObject.GetComponent<UILabel>().text = "吸收了" + gained + "点灵能";
+            absorbMsg.GetComponent<UILabel>().text = "吸收了" + gained + "点灵能";
         }
         else if (gained == 2)
         {
-            gameObject.GetComponent<UILabel>().text = "成功,吸收了" + gained + "点灵能";
+            absorbMsg.GetComponent<UILabel>().text = "成功,吸收了" + gained + "点灵能";
         }
         else
         {
-            gameObject.GetComponent<UILabel>().text = "大成功,吸收了" + gained + "点灵能";
+            absorbMsg.GetComponent<UILabel>().text = "大成功,吸收了" + gained + "点灵能";
         }
         this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
         base.Invoke("reboatk", 0.7f);

@@ -211,8 +211,8 @@ public partial class main : MonoBehaviour
             {
                 '&'
             });
-            GameObject gameObject = Instantiate(this.shengchanm, this.uilist["生产根"].transform);
-            gameObject.transform.GetChild(0).GetComponent<UILabel>().text = nick;
+            GameObject go = Instantiate(this.shengchanm, this.uilist["生产根"].transform);
+            go.transform.GetChild(0).GetComponent<UILabel>().text = nick;
             string sucaitext = "";
             for (int i = 0; i < sucais.Length; i++)
             {
@@ -226,15 +226,15 @@ public partial class main : MonoBehaviour
                 }
             }
 
-            gameObject.transform.GetChild(1).GetComponent<UILabel>().text = sucaitext;
+            go.transform.GetChild(1).GetComponent<UILabel>().text = sucaitext;
             // The description holds the token "num", which is replaced with the level-1 stat
             // value.
             string destext = des.Replace("num", num.ToString());
-            gameObject.transform.GetChild(2).GetComponent<UILabel>().text = destext;
+            go.transform.GetChild(2).GetComponent<UILabel>().text = destext;
             // The button's object name carries the part id. shengchan parses it back with
             // int.Parse.
-            gameObject.transform.GetChild(3).name = factoryid.ToString();
-            UIEventListener.Get(gameObject.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.shengchan);
+            go.transform.GetChild(3).name = factoryid.ToString();
+            UIEventListener.Get(go.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.shengchan);
             string placetext = "位置:";
             // Place codes 1 to 6 map to the six robot slots. Any other code adds nothing to the
             // label.
@@ -264,7 +264,7 @@ public partial class main : MonoBehaviour
                 }
             }
 
-            gameObject.transform.GetChild(4).GetComponent<UILabel>().text = placetext;
+            go.transform.GetChild(4).GetComponent<UILabel>().text = placetext;
         }
         this.uilist["生产根"].GetComponent<UITable>().Reposition();
     }
@@ -467,8 +467,8 @@ public partial class main : MonoBehaviour
                 string lv = myfactory["lv"].ToString();
                 if (factoryid == myfactoryid)
                 {
-                    GameObject gameObject = Instantiate(this.jinjiem, this.uilist["进阶根"].transform);
-                    gameObject.transform.GetChild(0).GetComponent<UILabel>().text = nick+"lv"+lv;
+                    GameObject go = Instantiate(this.jinjiem, this.uilist["进阶根"].transform);
+                    go.transform.GetChild(0).GetComponent<UILabel>().text = nick+"lv"+lv;
                     // Costs are read from the keys "lv{level}sucai", "lv{level}sucainum" and
                     // "lv{level}num". The definition must have them for every level from 1 up to
                     // and including maxlv, because they are read before the max check.
@@ -498,11 +498,11 @@ public partial class main : MonoBehaviour
                     {
                         sucaitext = "最高级";
                     }
-                    gameObject.transform.GetChild(1).GetComponent<UILabel>().text = sucaitext;
+                    go.transform.GetChild(1).GetComponent<UILabel>().text = sucaitext;
                     string destext = des.Replace("num", num.ToString());
-                    gameObject.transform.GetChild(2).GetComponent<UILabel>().text = destext;
-                    gameObject.transform.GetChild(3).name = uid;
-                    UIEventListener.Get(gameObject.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.jinjie);
+                    go.transform.GetChild(2).GetComponent<UILabel>().text = destext;
+                    go.transform.GetChild(3).name = uid;
+                    UIEventListener.Get(go.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.jinjie);
                     string placetext = "位置:";
                     foreach (string place in places)
                     {
@@ -529,7 +529,7 @@ public partial class main : MonoBehaviour
                                 break;
                         }
                     }
-                    gameObject.transform.GetChild(4).GetComponent<UILabel>().text = placetext;
+                    go.transform.GetChild(4).GetComponent<UILabel>().text = placetext;
                 }
             }
         }
@@ -1005,13 +1005,13 @@ public partial class main : MonoBehaviour
                 string lv = myfactory["lv"].ToString();
                 if (factoryid == myfactoryid)
                 {
-                    GameObject gameObject = Instantiate(this.qianrum, this.uilist["嵌入根"].transform);
-                    gameObject.transform.GetChild(0).GetComponent<UILabel>().text = nick+"lv"+lv;
+                    GameObject go = Instantiate(this.qianrum, this.uilist["嵌入根"].transform);
+                    go.transform.GetChild(0).GetComponent<UILabel>().text = nick+"lv"+lv;
                     int num = int.Parse(je["lv" + lv + "num"].ToString());
                     string destext = des.Replace("num", num.ToString());
-                    gameObject.transform.GetChild(2).GetComponent<UILabel>().text = destext;
-                    gameObject.transform.GetChild(3).name = uid;
-                    UIEventListener.Get(gameObject.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.qianru2);
+                    go.transform.GetChild(2).GetComponent<UILabel>().text = destext;
+                    go.transform.GetChild(3).name = uid;
+                    UIEventListener.Get(go.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.qianru2);
                     List<string> list = new List<string>();
                     foreach (string item in places)
                     {
@@ -1044,13 +1044,13 @@ public partial class main : MonoBehaviour
                         }
                     }
 
-                    gameObject.transform.GetChild(1).GetComponent<UILabel>().text = placetext;
+                    go.transform.GetChild(1).GetComponent<UILabel>().text = placetext;
                     // A row is removed when its part's place list lacks this slot. It is also
                     // removed when the part's uid already sits in any slot, so one part can never
                     // fill two slots.
                     if (!list.Contains(go2.transform.GetChild(0).name))
                     {
-                        DestroyImmediate(gameObject);
+                        DestroyImmediate(go);
                         this.uilist["嵌入根"].GetComponent<UITable>().Reposition();
                     }
                  
@@ -1058,7 +1058,7 @@ public partial class main : MonoBehaviour
                     {
                         if (slotuid == uid)
                         {
-                            DestroyImmediate(gameObject);
+                            DestroyImmediate(go);
                             this.uilist["嵌入根"].GetComponent<UITable>().Reposition();
                         }
                     }
