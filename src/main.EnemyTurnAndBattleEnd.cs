@@ -424,53 +424,49 @@ public partial class main : MonoBehaviour
         this.uilist["切换面板"].SetActive(true);
         NGUITools.DestroyChildren(this.uilist["切换根"].transform);
         this.playmusic(this.changegun);
-        using (List<JsonData>.Enumerator enumerator = this.zidanolist.GetEnumerator())
+        foreach (JsonData bulletInfo in this.zidanolist)
         {
-            while (enumerator.MoveNext())
+            int id = int.Parse(bulletInfo["id"].ToString());
+            string nick = bulletInfo["nick"].ToString();
+            string des = bulletInfo["des"].ToString();
+            float pro = float.Parse(bulletInfo["pro"].ToString());
+            // These parses keep only the check that the fields are numeric; the results are
+            // not used.
+            int.Parse(bulletInfo["mingzhong"].ToString());
+            int.Parse(bulletInfo["huixin"].ToString());
+            foreach (JsonData owned in this.zidanlist)
             {
-                JsonData bulletInfo = enumerator.Current;
-                int id = int.Parse(bulletInfo["id"].ToString());
-                string nick = bulletInfo["nick"].ToString();
-                string des = bulletInfo["des"].ToString();
-                float pro = float.Parse(bulletInfo["pro"].ToString());
-                // These parses keep only the check that the fields are numeric; the results are
-                // not used.
-                int.Parse(bulletInfo["mingzhong"].ToString());
-                int.Parse(bulletInfo["huixin"].ToString());
-                foreach (JsonData owned in this.zidanlist)
+                int ownedId = int.Parse(owned["id"].ToString());
+                int count = int.Parse(owned["num"].ToString());
+                if (id == 1)
                 {
-                    int ownedId = int.Parse(owned["id"].ToString());
-                    int count = int.Parse(owned["num"].ToString());
-                    if (id == 1)
+                    // Bullet id 1 always shows a count of 99, whatever its stored num is.
+                    count = 99;
+                }
+                if (id == ownedId)
+                {
+                    GameObject bulletRow = Instantiate(this.zidanm, this.uilist["切换根"].transform);
+                    bulletRow.transform.GetChild(0).GetComponent<UILabel>().text = nick;
+                    bulletRow.transform.GetChild(1).GetComponent<UILabel>().text = "攻击系数:" + pro / 100f;
+                    bulletRow.transform.GetChild(2).GetComponent<UILabel>().text = des;
+                    bulletRow.transform.GetChild(3).name = id.ToString();
+                    // The bullet already loaded shows as loaded and gets no click handler, so
+                    // it cannot be reloaded.
+                    if (id == this.mypro.zidannum)
                     {
-                        // Bullet id 1 always shows a count of 99, whatever its stored num is.
-                        count = 99;
+                        bulletRow.transform.GetChild(3).GetComponent<UILabel>().text = "已装填";
                     }
-                    if (id == ownedId)
+                    else
                     {
-                        GameObject bulletRow = Instantiate(this.zidanm, this.uilist["切换根"].transform);
-                        bulletRow.transform.GetChild(0).GetComponent<UILabel>().text = nick;
-                        bulletRow.transform.GetChild(1).GetComponent<UILabel>().text = "攻击系数:" + pro / 100f;
-                        bulletRow.transform.GetChild(2).GetComponent<UILabel>().text = des;
-                        bulletRow.transform.GetChild(3).name = id.ToString();
-                        // The bullet already loaded shows as loaded and gets no click handler, so
-                        // it cannot be reloaded.
-                        if (id == this.mypro.zidannum)
-                        {
-                            bulletRow.transform.GetChild(3).GetComponent<UILabel>().text = "已装填";
-                        }
-                        else
-                        {
-                            bulletRow.transform.GetChild(3).GetComponent<UILabel>().text = "装填";
-                            // The button object is named after the bullet id, so charge can tell
-                            // which bullet was picked.
-                            UIEventListener.Get(bulletRow.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.charge);
-                        }
-                        bulletRow.transform.GetChild(4).GetComponent<UILabel>().text = "数量:" + count;
-                        if (count == 0)
-                        {
-                            bulletRow.transform.GetChild(4).GetComponent<UILabel>().color = new Color32(178, 178, 178, byte.MaxValue);
-                        }
+                        bulletRow.transform.GetChild(3).GetComponent<UILabel>().text = "装填";
+                        // The button object is named after the bullet id, so charge can tell
+                        // which bullet was picked.
+                        UIEventListener.Get(bulletRow.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.charge);
+                    }
+                    bulletRow.transform.GetChild(4).GetComponent<UILabel>().text = "数量:" + count;
+                    if (count == 0)
+                    {
+                        bulletRow.transform.GetChild(4).GetComponent<UILabel>().color = new Color32(178, 178, 178, byte.MaxValue);
                     }
                 }
             }
@@ -989,19 +985,16 @@ public partial class main : MonoBehaviour
     private void taopao()
     {
         bool failed = false;
-        using (List<JsonData>.Enumerator enumerator = this.nowenemypro.status.GetEnumerator())
+        foreach (JsonData status in this.nowenemypro.status)
         {
-            while (enumerator.MoveNext())
+            if (status["nick"].ToString() == "逃跑")
             {
-                if (enumerator.Current["nick"].ToString() == "逃跑")
-                {
-                    UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
-                        "但逃跑失败";
-                    this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
-                    failed = true;
-                    base.Invoke("turnend", 1f);
-                    return;
-                }
+                UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
+                    "但逃跑失败";
+                this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
+                failed = true;
+                base.Invoke("turnend", 1f);
+                return;
             }
         }
         if (!failed)

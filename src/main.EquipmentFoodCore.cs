@@ -897,7 +897,7 @@ public partial class main : MonoBehaviour
 
                     i.transform.GetChild(0).GetComponent<UILabel>().text = soulnick + "lv" + lv + "/" + lvmax;
                     // If the cost works out to 0, the float division yields infinity or NaN.
-                    i.transform.GetChild(1).GetComponent<UISlider>().value = ((float)soulnum / (float)costxs);
+                    i.transform.GetChild(1).GetComponent<UISlider>().value = ((float)soulnum / costxs);
 
 
 
@@ -1167,7 +1167,7 @@ public partial class main : MonoBehaviour
                     }
 
                     i.transform.GetChild(0).GetComponent<UILabel>().text = battnick + "lv" + lv + "/" + lvmax;
-                    i.transform.GetChild(1).GetComponent<UISlider>().value = ((float)soulnum / (float)costxs);
+                    i.transform.GetChild(1).GetComponent<UISlider>().value = ((float)soulnum / costxs);
 
 
 
