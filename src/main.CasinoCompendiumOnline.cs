@@ -400,8 +400,8 @@ public partial class main : MonoBehaviour
         int mycardscore = 0;
 
         int enemycardscore = 0;
-        string test = checkcard(mycardlist);
-        switch (test)
+        string handname = checkcard(mycardlist);
+        switch (handname)
         {
             case "Royal Flush":
                 mycardscore = 10;
@@ -435,8 +435,8 @@ public partial class main : MonoBehaviour
                 break;
         }
 
-        test = checkcard(enemycardlist);
-        switch (test)
+        handname = checkcard(enemycardlist);
+        switch (handname)
         {
             case "Royal Flush":
                 enemycardscore = 10;
@@ -660,10 +660,10 @@ public partial class main : MonoBehaviour
         playmusic(tapmap3);
         uilist["图鉴面板"].SetActive(true);
 
-        upatetujian();
+        updatetujian();
     }
 
-    void upatetujian()
+    void updatetujian()
     {
         NGUITools.DestroyChildren(uilist["图鉴根"].transform);
         foreach (int a in tujianlist)

@@ -455,12 +455,12 @@ public partial class main : MonoBehaviour
         }
         else if (go.GetComponentInParent<choseitem>().type == "掉钱")
         {
-            // There is a 50% chance of gaining dianluomoney, and otherwise a fight with enemy 39.
+            // There is a 50% chance of gaining diaoluomoney, and otherwise a fight with enemy 39.
             if (UnityEngine.Random.Range(0, 2) == 0)
             {
-                mypro.money += dianluomoney;
+                mypro.money += diaoluomoney;
                 updatemyproshow();
-                tips(moneychange(dianluomoney));
+                tips(moneychange(diaoluomoney));
                 closeevent();
             }
             else

@@ -720,11 +720,11 @@ public partial class main : MonoBehaviour
 	/// <summary>
 	/// 掉落物品探索函数
 	/// </summary>
-	private void tansuoevent(int item, int food, int money, int even, int enmey)
+	private void tansuoevent(int item, int food, int money, int events, int enemy)
 	{
 		// Rolls fall in 0..alllb-1 and each bucket test is inclusive; with weights 40/15/10/5/30,
 		// rolls 0–40 give an item, 41–55 food, 56–65 money, 66–70 an event and 71–99 an enemy.
-		int alllb = item + food + money + even + enmey;
+		int alllb = item + food + money + events + enemy;
 		int thisnum = UnityEngine.Random.Range(0, alllb);
 
 		if (thisnum <= item)
@@ -867,7 +867,7 @@ public partial class main : MonoBehaviour
 			mypro.money += randomnum;
 			uilist["主页展现"].GetComponent<UILabel>().text = "获得" + moneychange(randomnum);
 		}
-		else if (thisnum <= item + food + money + even)
+		else if (thisnum <= item + food + money + events)
 		{
 			//触发随机事件
 			print("事件");
@@ -953,8 +953,8 @@ public partial class main : MonoBehaviour
 				{
 					// The shown amount is 50–99 coins times the chapter, replacing the "50元" text
 					// in this visit's copy; the loaded entry keeps "50元" for the next visit.
-					dianluomoney = UnityEngine.Random.Range(50, 100) * mypro.chapter;
-					des = des.Replace("50元",moneychange(dianluomoney));
+					diaoluomoney = UnityEngine.Random.Range(50, 100) * mypro.chapter;
+					des = des.Replace("50元",moneychange(diaoluomoney));
 				}
 				jblist = des.Split('&');
 			}

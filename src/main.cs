@@ -30,7 +30,7 @@ public partial class main : MonoBehaviour
     private int nowqianru;
     private bool isbuy;
     private int eventid;
-    private int dianluomoney;
+    private int diaoluomoney;
     private bool eventstop;
     public float eventdelay;
     public bool isbattle;
