@@ -33,10 +33,10 @@ public class Juben : MonoBehaviour {
 
         foreach (JsonData i in main.getins.jubenolist) {
             if (i["id"].ToString() == this.jubenid.ToString()) {
-                string[] array1 = i["des"].ToString().Split('&');
+                string[] jblist = i["des"].ToString().Split('&');
                 // The coroutine is started by name, so the string must match the method name
                 // exactly. Story text uses '&' as its line separator.
-                StartCoroutine("jubenxc", array1);
+                StartCoroutine("jubenxc", jblist);
             }
         }
     }
@@ -78,11 +78,11 @@ public class Juben : MonoBehaviour {
                 } else {
                     // The normal gap is jubendelay plus one second, so 0.5 gives 1.5 s. With
                     // acceleration on it is a flat 0.2 s, whatever jubendelay is.
-                    float delay2 = jubendelay + 1f;
+                    float delay = jubendelay + 1f;
                     if (main.getins.mydata.jiasu == 1) {
-                        delay2 = 0.2f;
+                        delay = 0.2f;
                     }
-                    yield return new WaitForSeconds(delay2);
+                    yield return new WaitForSeconds(delay);
                 }
             }
 
@@ -107,7 +107,7 @@ public class Juben : MonoBehaviour {
     public void nextjuben() {
         main.getins.playmusic(main.getins.nextmp3);
         NGUITools.DestroyChildren(main.getins.uilist["剧本面板根"].transform);
-        main.getins.uilist["剧本下一页"].gameObject.SetActive(false);
+        main.getins.uilist["剧本下一页"].SetActive(false);
         jubenstop = true;
     }
     public void closejuben() {
@@ -243,12 +243,12 @@ public class Juben : MonoBehaviour {
     /// is reached through GetComponentInParent.
     /// </summary>
     private void createeventchose(string txt, string type = "", string id= "0", int num = 0) {
-        GameObject withdraw1 = Instantiate(chosem, main.getins.uilist["剧本选项根"].transform);
-        withdraw1.GetComponent<choseitem>().type = type;
-        withdraw1.GetComponent<choseitem>().id = id;
-        withdraw1.GetComponent<choseitem>().num = num;
-        withdraw1.GetComponent<UILabel>().text = txt;
-        UIEventListener.Get(withdraw1.transform.GetChild(0).gameObject).onClick = eventclickchose;
+        GameObject choseitemgo = Instantiate(chosem, main.getins.uilist["剧本选项根"].transform);
+        choseitemgo.GetComponent<choseitem>().type = type;
+        choseitemgo.GetComponent<choseitem>().id = id;
+        choseitemgo.GetComponent<choseitem>().num = num;
+        choseitemgo.GetComponent<UILabel>().text = txt;
+        UIEventListener.Get(choseitemgo.transform.GetChild(0).gameObject).onClick = eventclickchose;
     }
     private void eventclickchose(GameObject go) {
         if (go == null) { return; }
