@@ -1058,57 +1058,57 @@ public partial class main : MonoBehaviour
 
     int getequiplv(string id)
     {
-        int num = 0;
-        foreach (JsonData go in equiplist)
+        int lv = 0;
+        foreach (JsonData myequip in equiplist)
         {
-            if (go["id"].ToString() == id)
+            if (myequip["id"].ToString() == id)
             {
-                num = int.Parse(go["lv"].ToString());
+                lv = int.Parse(myequip["lv"].ToString());
             }
         }
 
-        return num;
+        return lv;
 
 
     }
 
     int getequipnum(string id)
     {
-        int num = 0;
-        int num2 = 0;
-        foreach (JsonData go in equiplist)
+        int lv = 0;
+        int proadd = 0;
+        foreach (JsonData myequip in equiplist)
         {
-            if (go["id"].ToString() == id)
+            if (myequip["id"].ToString() == id)
             {
-                num = int.Parse(go["lv"].ToString());
+                lv = int.Parse(myequip["lv"].ToString());
             }
         }
 
-        foreach (JsonData go in equipolist)
+        foreach (JsonData equipinfo in equipolist)
         {
-            if (go["id"].ToString() == id)
+            if (equipinfo["id"].ToString() == id)
             {
-                num2 = int.Parse(go["proadd"].ToString());
+                proadd = int.Parse(equipinfo["proadd"].ToString());
             }
         }
 
-        return num * num2;
+        return lv * proadd;
 
 
     }
 
     int getcorelv(string id)
     {
-        int num = 0;
-        foreach (JsonData go in battlelist)
+        int lv = 0;
+        foreach (JsonData mybattle in battlelist)
         {
-            if (go["id"].ToString() == id)
+            if (mybattle["id"].ToString() == id)
             {
-                num = int.Parse(go["lv"].ToString());
+                lv = int.Parse(mybattle["lv"].ToString());
             }
         }
 
-        return num;
+        return lv;
 
 
     }
