@@ -834,23 +834,23 @@ public partial class main : MonoBehaviour
                     {
                         this.savecj("cj9", 1);
                     }
-                    List<int> cj11EnemyIds = new List<int>();
-                    cj11EnemyIds.Add(48);
-                    cj11EnemyIds.Add(50);
-                    cj11EnemyIds.Add(74);
-                    cj11EnemyIds.Add(71);
-                    cj11EnemyIds.Add(75);
-                    cj11EnemyIds.Add(77);
-                    cj11EnemyIds.Add(181);
-                    cj11EnemyIds.Add(182);
-                    cj11EnemyIds.Add(183);
-                    cj11EnemyIds.Add(184);
-                    cj11EnemyIds.Add(187);
-                    cj11EnemyIds.Add(189);
-                    cj11EnemyIds.Add(190);
-                    cj11EnemyIds.Add(191);
-                    cj11EnemyIds.Add(192);
-                    if (cj11EnemyIds.Contains(int.Parse(id)))
+                    List<int> bossIds = new List<int>();
+                    bossIds.Add(48);
+                    bossIds.Add(50);
+                    bossIds.Add(74);
+                    bossIds.Add(71);
+                    bossIds.Add(75);
+                    bossIds.Add(77);
+                    bossIds.Add(181);
+                    bossIds.Add(182);
+                    bossIds.Add(183);
+                    bossIds.Add(184);
+                    bossIds.Add(187);
+                    bossIds.Add(189);
+                    bossIds.Add(190);
+                    bossIds.Add(191);
+                    bossIds.Add(192);
+                    if (bossIds.Contains(int.Parse(id)))
                     {
                         this.savecj("cj11", 1);
                     }
@@ -858,35 +858,35 @@ public partial class main : MonoBehaviour
                     {
                         this.savecj("cj12", 1);
                     }
-                    List<int> cj13EnemyIds = new List<int>();
-                    cj13EnemyIds.Add(46);
-                    cj13EnemyIds.Add(47);
-                    cj13EnemyIds.Add(51);
-                    cj13EnemyIds.Add(52);
-                    cj13EnemyIds.Add(76);
-                    cj13EnemyIds.Add(88);
-                    cj13EnemyIds.Add(103);
-                    cj13EnemyIds.Add(119);
-                    cj13EnemyIds.Add(126);
-                    cj13EnemyIds.Add(127);
-                    cj13EnemyIds.Add(129);
-                    cj13EnemyIds.Add(133);
-                    cj13EnemyIds.Add(134);
-                    cj13EnemyIds.Add(139);
-                    cj13EnemyIds.Add(147);
-                    cj13EnemyIds.Add(150);
-                    cj13EnemyIds.Add(151);
-                    cj13EnemyIds.Add(154);
-                    cj13EnemyIds.Add(161);
-                    cj13EnemyIds.Add(172);
-                    cj13EnemyIds.Add(173);
-                    cj13EnemyIds.Add(176);
-                    cj13EnemyIds.Add(185);
-                    cj13EnemyIds.Add(186);
-                    cj13EnemyIds.Add(188);
-                    cj13EnemyIds.Add(195);
-                    cj13EnemyIds.Add(196);
-                    if (cj13EnemyIds.Contains(int.Parse(id)))
+                    List<int> eliteIds = new List<int>();
+                    eliteIds.Add(46);
+                    eliteIds.Add(47);
+                    eliteIds.Add(51);
+                    eliteIds.Add(52);
+                    eliteIds.Add(76);
+                    eliteIds.Add(88);
+                    eliteIds.Add(103);
+                    eliteIds.Add(119);
+                    eliteIds.Add(126);
+                    eliteIds.Add(127);
+                    eliteIds.Add(129);
+                    eliteIds.Add(133);
+                    eliteIds.Add(134);
+                    eliteIds.Add(139);
+                    eliteIds.Add(147);
+                    eliteIds.Add(150);
+                    eliteIds.Add(151);
+                    eliteIds.Add(154);
+                    eliteIds.Add(161);
+                    eliteIds.Add(172);
+                    eliteIds.Add(173);
+                    eliteIds.Add(176);
+                    eliteIds.Add(185);
+                    eliteIds.Add(186);
+                    eliteIds.Add(188);
+                    eliteIds.Add(195);
+                    eliteIds.Add(196);
+                    if (eliteIds.Contains(int.Parse(id)))
                     {
                         this.savecj("cj13", 1);
                     }
