@@ -557,8 +557,7 @@ public partial class main : MonoBehaviour
         {
             if (this.enemyprolist[i].id == enemy.id)
             {
-                Enemypro enemypro = default(Enemypro);
-                enemypro = this.enemyprolist[i];
+                Enemypro enemypro = this.enemyprolist[i];
                 enemypro.hp -= num;
                 // Enemy i's copy is written back before the death effects below, which may change
                 // the leader at index 0, so a leader's own death does not undo them.
@@ -574,8 +573,7 @@ public partial class main : MonoBehaviour
                     // at index 0. For example, batk 50 becomes 60.
                     if (this.enemyprolist[i].id == 63)
                     {
-                        Enemypro leader = default(Enemypro);
-                        leader = this.enemyprolist[0];
+                        Enemypro leader = this.enemyprolist[0];
                         leader.batk += Mathf.FloorToInt(leader.batk * 0.2f);
                         this.enemyprolist[0] = leader;
                         UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform)
@@ -585,8 +583,7 @@ public partial class main : MonoBehaviour
                     }
                     if (this.enemyprolist[i].id == 64)
                     {
-                        Enemypro leader = default(Enemypro);
-                        leader = this.enemyprolist[0];
+                        Enemypro leader = this.enemyprolist[0];
                         leader.bdef += Mathf.FloorToInt(leader.bdef * 0.2f);
                         this.enemyprolist[0] = leader;
                         UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform)
@@ -610,8 +607,7 @@ public partial class main : MonoBehaviour
                             // revive status. The status is added to the copy's list; JsonData
                             // lists are reference types, so the stored leader sees it. The check
                             // reads enemy 188's own status, not the leader's.
-                            Enemypro leader = default(Enemypro);
-                            leader = this.enemyprolist[0];
+                            Enemypro leader = this.enemyprolist[0];
                             leader.hp = leader.bhp;
                             this.enemyprolist[0] = leader;
                             JsonData reviveStatus = new JsonData();
@@ -670,8 +666,7 @@ public partial class main : MonoBehaviour
                 // when the status ends.
                 if (this.enemyprolist[j].id == 127 && this.enemyprolist[j].status[k]["nick"].ToString() == "石化")
                 {
-                    Enemypro enemypro = default(Enemypro);
-                    enemypro = this.enemyprolist[j];
+                    Enemypro enemypro = this.enemyprolist[j];
                     enemypro.hp = enemypro.bhp;
                     this.enemyprolist[j] = enemypro;
                     UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform)
@@ -1079,8 +1074,7 @@ public partial class main : MonoBehaviour
         else
         {
             escapeMsg.GetComponent<UILabel>().text = "逃跑失败";
-            Enemypro enemypro = default(Enemypro);
-            enemypro = this.enemyprolist[0];
+            Enemypro enemypro = this.enemyprolist[0];
             enemypro.escape += 10 + this.getcorenum("10");
             if (enemypro.escape > 100)
             {

@@ -771,8 +771,7 @@ public partial class main : MonoBehaviour
 
     private Equipadd calculatequip()
     {
-        Equipadd result;
-        result = default(Equipadd);
+        Equipadd result = default(Equipadd);
         foreach (JsonData myequip in this.equiplist)
         {
             // Level 0 entries add nothing, so they can stay in equiplist without counting.
