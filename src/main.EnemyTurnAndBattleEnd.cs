@@ -198,7 +198,7 @@ public partial class main : MonoBehaviour
             damage = Mathf.FloorToInt((1f - this.zhanjipro.hudun / 100f) * damage);
             // The craft's hp can go below 0 here. battleclose later raises it back to 0.
             this.zhanjipro.hp -= damage;
-            GameObject msg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
+            GameObject msg = Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform);
             if (isCrit)
             {
                 this.playmusic(this.baojimp3);
@@ -251,12 +251,12 @@ public partial class main : MonoBehaviour
         // misses.
         if (UnityEngine.Random.Range(1, 101) <= missChance)
         {
-            UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
+            Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                 item.nick + "攻击未命中";
             this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
             return;
         }
-        GameObject hitMsg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
+        GameObject hitMsg = Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform);
         if (isCrit)
         {
             this.playmusic(this.baojimp3);
@@ -294,7 +294,7 @@ public partial class main : MonoBehaviour
             frostbite["num"] = 999;
             frostbite["ceng"] = 1;
             bool hasFrostbite = false;
-            GameObject frostMsg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm,
+            GameObject frostMsg = Instantiate(this.enemymsgm,
                 this.uilist["战斗消息根"].transform);
             // Changing ceng inside the foreach is fine because it edits an element; the list
             // itself is not changed until after the loop.
@@ -363,7 +363,7 @@ public partial class main : MonoBehaviour
             // blocks it.
             if (canCounter && UnityEngine.Random.Range(0, 100) < this.getequiplv("19"))
             {
-                GameObject counterMsg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
+                GameObject counterMsg = Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform);
                 int enemyDef = item.bdef + item.sdef;
                 foreach (JsonData status in item.status)
                 {
@@ -461,12 +461,12 @@ public partial class main : MonoBehaviour
                         bulletRow.transform.GetChild(3).GetComponent<UILabel>().text = "装填";
                         // The button object is named after the bullet id, so charge can tell
                         // which bullet was picked.
-                        UIEventListener.Get(bulletRow.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.charge);
+                        UIEventListener.Get(bulletRow.transform.GetChild(3).gameObject).onClick = this.charge;
                     }
                     bulletRow.transform.GetChild(4).GetComponent<UILabel>().text = "数量:" + count;
                     if (count == 0)
                     {
-                        bulletRow.transform.GetChild(4).GetComponent<UILabel>().color = new Color32(178, 178, 178, byte.MaxValue);
+                        bulletRow.transform.GetChild(4).GetComponent<UILabel>().color = new Color32(178, 178, 178, 255);
                     }
                 }
             }
@@ -536,7 +536,7 @@ public partial class main : MonoBehaviour
         this.mypro.hp -= num;
         if (this.mypro.hp <= 0)
         {
-            UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
+            Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                 "战斗失败,生命-2,生命值为0时,游戏失败";
             this.mypro.life -= 2;
             this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
@@ -566,7 +566,7 @@ public partial class main : MonoBehaviour
                 {
                     enemypro.hp = 0;
                     this.enemyprolist[i] = enemypro;
-                    UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
+                    Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                         enemypro.nick + "倒下了";
                     this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                     // Deaths of enemies 63 and 64 give +20% base attack or defense to the leader
@@ -576,7 +576,7 @@ public partial class main : MonoBehaviour
                         Enemypro leader = this.enemyprolist[0];
                         leader.batk += Mathf.FloorToInt(leader.batk * 0.2f);
                         this.enemyprolist[0] = leader;
-                        UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform)
+                        Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform)
                             .GetComponent<UILabel>().text = "悉达多涅槃时，觉悟了攻击上升";
                         this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                         this.updatebattlemsg();
@@ -586,7 +586,7 @@ public partial class main : MonoBehaviour
                         Enemypro leader = this.enemyprolist[0];
                         leader.bdef += Mathf.FloorToInt(leader.bdef * 0.2f);
                         this.enemyprolist[0] = leader;
-                        UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform)
+                        Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform)
                             .GetComponent<UILabel>().text = "耶稣临死时，觉悟了防御上升";
                         this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                         this.updatebattlemsg();
@@ -614,7 +614,7 @@ public partial class main : MonoBehaviour
                             reviveStatus["nick"] = "复活";
                             reviveStatus["num"] = 999;
                             leader.status.Add(reviveStatus);
-                            UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm,
+                            Instantiate(this.enemymsgm,
                                 this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text = "浴火重生";
                             this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                             this.updatebattlemsg();
@@ -647,7 +647,7 @@ public partial class main : MonoBehaviour
                 if (nick == "毁灭之音")
                 {
                     base.Invoke("battlelose", 1f);
-                    UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
+                    Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                         "毁灭之音开始敲响";
                     this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                     return;
@@ -669,7 +669,7 @@ public partial class main : MonoBehaviour
                     Enemypro enemypro = this.enemyprolist[j];
                     enemypro.hp = enemypro.bhp;
                     this.enemyprolist[j] = enemypro;
-                    UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform)
+                    Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform)
                         .GetComponent<UILabel>().text = "石像鬼从石像中恢复了全部生命";
                     this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                     this.updatebattlemsg();
@@ -685,7 +685,7 @@ public partial class main : MonoBehaviour
         if (this.enemyprolist[0].id == 69 && this.round > 10)
         {
             base.Invoke("battlelose", 1f);
-            UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
+            Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                 "超过10回合，战斗失败";
             this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
             return;
@@ -743,7 +743,7 @@ public partial class main : MonoBehaviour
                     if (dropType == "money")
                     {
                         this.mypro.money += amount;
-                        UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
+                        Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                             "战斗胜利,获得" + this.moneychange(amount);
                         this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                         this.updatemyproshow();
@@ -767,7 +767,7 @@ public partial class main : MonoBehaviour
                             bonus = true;
                         }
                         this.additem(int.Parse(diao), amount);
-                        GameObject itemMsg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
+                        GameObject itemMsg = Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform);
                         itemMsg.GetComponent<UILabel>().text = "战斗胜利,获得【" + itemName + "】*" + amount;
                         if (bonus)
                         {
@@ -792,7 +792,7 @@ public partial class main : MonoBehaviour
                             bonus = true;
                         }
                         this.addfood(int.Parse(diao), amount);
-                        GameObject foodMsg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
+                        GameObject foodMsg = Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform);
                         foodMsg.GetComponent<UILabel>().text = "战斗胜利,获得【" + foodName + "】*" + amount;
                         if (bonus)
                         {
@@ -811,7 +811,7 @@ public partial class main : MonoBehaviour
                             }
                         }
                         this.addzidan(int.Parse(diao), amount);
-                        UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
+                        Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                             "战斗胜利,获得【" + bulletName + "】*" + amount;
                         this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                     }
@@ -984,7 +984,7 @@ public partial class main : MonoBehaviour
         {
             if (status["nick"].ToString() == "逃跑")
             {
-                UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
+                Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text =
                     "但逃跑失败";
                 this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                 failed = true;
@@ -995,7 +995,7 @@ public partial class main : MonoBehaviour
         if (!failed)
         {
             this.playmusic(this.taopaomp3);
-            UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text = "逃跑成功";
+            Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text = "逃跑成功";
             this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
             base.Invoke("battlelose", 1f);
         }
@@ -1015,7 +1015,7 @@ public partial class main : MonoBehaviour
         }
         this.playmusic(this.taopaomp3);
         NGUITools.DestroyChildren(this.uilist["战斗消息根"].transform);
-        GameObject escapeMsg = UnityEngine.Object.Instantiate<GameObject>(this.enemymsgm,
+        GameObject escapeMsg = Instantiate(this.enemymsgm,
             this.uilist["战斗消息根"].transform);
         foreach (JsonData status in this.mypro.status)
         {

@@ -234,7 +234,7 @@ public partial class main : MonoBehaviour
             // The button's object name carries the part id. shengchan parses it back with
             // int.Parse.
             go.transform.GetChild(3).name = factoryid.ToString();
-            UIEventListener.Get(go.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.shengchan);
+            UIEventListener.Get(go.transform.GetChild(3).gameObject).onClick = this.shengchan;
             string placetext = "位置:";
             // Place codes 1 to 6 map to the six robot slots. Any other code adds nothing to the
             // label.
@@ -502,7 +502,7 @@ public partial class main : MonoBehaviour
                     string destext = des.Replace("num", num.ToString());
                     go.transform.GetChild(2).GetComponent<UILabel>().text = destext;
                     go.transform.GetChild(3).name = uid;
-                    UIEventListener.Get(go.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.jinjie);
+                    UIEventListener.Get(go.transform.GetChild(3).gameObject).onClick = this.jinjie;
                     string placetext = "位置:";
                     foreach (string place in places)
                     {
@@ -1011,7 +1011,7 @@ public partial class main : MonoBehaviour
                     string destext = des.Replace("num", num.ToString());
                     go.transform.GetChild(2).GetComponent<UILabel>().text = destext;
                     go.transform.GetChild(3).name = uid;
-                    UIEventListener.Get(go.transform.GetChild(3).gameObject).onClick = new UIEventListener.VoidDelegate(this.qianru2);
+                    UIEventListener.Get(go.transform.GetChild(3).gameObject).onClick = this.qianru2;
                     List<string> list = new List<string>();
                     foreach (string item in places)
                     {

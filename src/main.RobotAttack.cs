@@ -30,14 +30,14 @@ public partial class main : MonoBehaviour
         {
             if (myStatus["nick"].ToString() == "机械封锁")
             {
-                Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text = "战机被封锁了,无法行动";
+                Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text = "战机被封锁了,无法行动";
                 this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                 base.Invoke("enemyattack", 0.6f);
                 return;
             }
             if (myStatus["nick"].ToString() == "时停")
             {
-                Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text = "战机受到了时停效果,行动不能";
+                Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform).GetComponent<UILabel>().text = "战机受到了时停效果,行动不能";
                 this.uilist["战斗消息根"].GetComponent<UIGrid>().Reposition();
                 base.Invoke("enemyattack", 0.6f);
                 return;
@@ -89,7 +89,7 @@ public partial class main : MonoBehaviour
                     defence -= Mathf.FloorToInt(defence * (breachPercent / 100f));
                 }
             }
-            GameObject message = Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
+            GameObject message = Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform);
             message.GetComponent<UILabel>().text = "战机进行了攻击";
             // Dodge is a strict comparison, so huibi percent is the exact dodge chance.
             if (Random.Range(0, 100) < enemypro.huibi)
@@ -204,7 +204,7 @@ public partial class main : MonoBehaviour
                         missileDefence -= Mathf.FloorToInt(missileDefence * (missileBreachPercent / 100f));
                     }
                 }
-                GameObject missileMessage = Object.Instantiate<GameObject>(this.enemymsgm, this.uilist["战斗消息根"].transform);
+                GameObject missileMessage = Instantiate(this.enemymsgm, this.uilist["战斗消息根"].transform);
                 missileMessage.GetComponent<UILabel>().text = "战机发射了巡航导弹";
                 if (Random.Range(0, 100) < missileTarget.huibi)
                 {
