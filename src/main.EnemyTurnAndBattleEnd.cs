@@ -729,10 +729,7 @@ public partial class main : MonoBehaviour
                 if (id == enemypro.id.ToString())
                 {
                     string dropType = enemyInfo["diaoluotype"].ToString();
-                    string[] drops = enemyInfo["diaoluo"].ToString().Split(new char[]
-                    {
-                        '&'
-                    });
+                    string[] drops = enemyInfo["diaoluo"].ToString().Split('&');
                     // The drop field is "min&max". Unity's int Range leaves out max, so "2&5"
                     // gives 2 to 4, and equal bounds give min.
                     int amount = UnityEngine.Random.Range(int.Parse(drops[0]), int.Parse(drops[1]));

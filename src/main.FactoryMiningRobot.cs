@@ -33,10 +33,7 @@ public partial class main : MonoBehaviour
                 int costadd = int.Parse(je["costadd"].ToString());
                 int num = int.Parse(je["num"].ToString());
                 int numadd = int.Parse(je["numadd"].ToString());
-                string[] parents = je["parent"].ToString().Split(new char[]
-                {
-                    '&'
-                });
+                string[] parents = je["parent"].ToString().Split('&');
 
                 foreach (JsonData mybattle in this.battlelist)
                 {
@@ -198,19 +195,10 @@ public partial class main : MonoBehaviour
             string nick = je["nick"].ToString();
             string des = je["des"].ToString();
             int maxlv = int.Parse(je["maxlv"].ToString());
-            string[] sucais = je["lv1sucai"].ToString().Split(new char[]
-            {
-                '&'
-            });
-            string[] sucainums = je["lv1sucainum"].ToString().Split(new char[]
-            {
-                '&'
-            });
+            string[] sucais = je["lv1sucai"].ToString().Split('&');
+            string[] sucainums = je["lv1sucainum"].ToString().Split('&');
             int num = int.Parse(je["lv1num"].ToString());
-            string[] places = je["place"].ToString().Split(new char[]
-            {
-                '&'
-            });
+            string[] places = je["place"].ToString().Split('&');
             GameObject go = Instantiate(this.shengchanm, this.uilist["生产根"].transform);
             go.transform.GetChild(0).GetComponent<UILabel>().text = nick;
             string sucaitext = "";
@@ -310,14 +298,8 @@ public partial class main : MonoBehaviour
             int factoryid = int.Parse(je["id"].ToString());
             if (id == factoryid)
             {
-                string[] sucais = je["lv1sucai"].ToString().Split(new char[]
-                {
-                    '&'
-                });
-                string[] sucainums = je["lv1sucainum"].ToString().Split(new char[]
-                {
-                    '&'
-                });
+                string[] sucais = je["lv1sucai"].ToString().Split('&');
+                string[] sucainums = je["lv1sucainum"].ToString().Split('&');
                 for (int i = 0; i < sucais.Length; i++)
                 {
                     int sucainum = int.Parse(sucainums[i]);
@@ -382,14 +364,8 @@ public partial class main : MonoBehaviour
             int factoryid = int.Parse(je["id"].ToString());
             if (id == factoryid)
             {
-                string[] sucais = je["lv1sucai"].ToString().Split(new char[]
-                {
-                    '&'
-                });
-                string[] sucainums = je["lv1sucainum"].ToString().Split(new char[]
-                {
-                    '&'
-                });
+                string[] sucais = je["lv1sucai"].ToString().Split('&');
+                string[] sucainums = je["lv1sucainum"].ToString().Split('&');
                 for (int i = 0; i < sucais.Length; i++)
                 {
                     int sucainum = int.Parse(sucainums[i]);
@@ -456,10 +432,7 @@ public partial class main : MonoBehaviour
             string nick = factoryinfo["nick"].ToString();
             string des = factoryinfo["des"].ToString();
             int maxlv = int.Parse(factoryinfo["maxlv"].ToString());
-            string[] places = factoryinfo["place"].ToString().Split(new char[]
-            {
-                '&'
-            });
+            string[] places = factoryinfo["place"].ToString().Split('&');
             foreach (JsonData myfactory in this.factorylist)
             {
                 string uid = myfactory["uid"].ToString();
@@ -472,14 +445,8 @@ public partial class main : MonoBehaviour
                     // Costs are read from the keys "lv{level}sucai", "lv{level}sucainum" and
                     // "lv{level}num". The definition must have them for every level from 1 up to
                     // and including maxlv, because they are read before the max check.
-                    string[] sucais = factoryinfo["lv" + lv + "sucai"].ToString().Split(new char[]
-                    {
-                        '&'
-                    });
-                    string[] sucainums = factoryinfo["lv" + lv + "sucainum"].ToString().Split(new char[]
-                    {
-                        '&'
-                    });
+                    string[] sucais = factoryinfo["lv" + lv + "sucai"].ToString().Split('&');
+                    string[] sucainums = factoryinfo["lv" + lv + "sucainum"].ToString().Split('&');
                     int num = int.Parse(factoryinfo["lv" + lv + "num"].ToString());
                     string sucaitext = "";
                     for (int i = 0; i < sucais.Length; i++)
@@ -562,14 +529,8 @@ public partial class main : MonoBehaviour
                             this.tips("已升到最高", 0);
                             return;
                         }
-                        string[] sucais = factoryinfo["lv" + lv + "sucai"].ToString().Split(new char[]
-                        {
-                            '&'
-                        });
-                        string[] sucainums = factoryinfo["lv" + lv + "sucainum"].ToString().Split(new char[]
-                        {
-                            '&'
-                        });
+                        string[] sucais = factoryinfo["lv" + lv + "sucai"].ToString().Split('&');
+                        string[] sucainums = factoryinfo["lv" + lv + "sucainum"].ToString().Split('&');
                         // First pass only checks the materials. Deduction happens in a second
                         // pass, so a shortfall on any material leaves all counts untouched.
                         for (int i = 0; i < sucais.Length; i++)
@@ -595,14 +556,8 @@ public partial class main : MonoBehaviour
                         if (passnum >= 1)
                         {
                             playmusic(equipmp3);
-                            string[] spendsucais = factoryinfo["lv" + lv + "sucai"].ToString().Split(new char[]
-                            {
-                                '&'
-                            });
-                            string[] spendsucainums = factoryinfo["lv" + lv + "sucainum"].ToString().Split(new char[]
-                            {
-                                '&'
-                            });
+                            string[] spendsucais = factoryinfo["lv" + lv + "sucai"].ToString().Split('&');
+                            string[] spendsucainums = factoryinfo["lv" + lv + "sucainum"].ToString().Split('&');
                             for (int i = 0; i < spendsucais.Length; i++)
                             {
                                 int sucainum = int.Parse(spendsucainums[i]);
@@ -994,10 +949,7 @@ public partial class main : MonoBehaviour
             string nick = je["nick"].ToString();
             string des = je["des"].ToString();
             int maxlv = int.Parse(je["maxlv"].ToString());
-            string[] places = je["place"].ToString().Split(new char[]
-            {
-                '&'
-            });
+            string[] places = je["place"].ToString().Split('&');
             foreach (JsonData myfactory in this.factorylist)
             {
                 string uid = myfactory["uid"].ToString();

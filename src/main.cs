@@ -782,14 +782,8 @@ public partial class main : MonoBehaviour
                 {
                     if (myequip["id"].ToString() == equipinfo["id"].ToString())
                     {
-                        string[] pros = equipinfo["pro"].ToString().Split(new char[]
-                        {
-                            '&'
-                        });
-                        string[] proadds = equipinfo["proadd"].ToString().Split(new char[]
-                        {
-                            '&'
-                        });
+                        string[] pros = equipinfo["pro"].ToString().Split('&');
+                        string[] proadds = equipinfo["proadd"].ToString().Split('&');
                         for (int i = 0; i < pros.Length; i++)
                         {
                             // Each stat bonus is the equipment level times its per-level step in
@@ -959,26 +953,11 @@ public partial class main : MonoBehaviour
             int equipid = int.Parse(equipinfo["id"].ToString());
             if (id == equipid)
             {
-                string[] sucais = equipinfo["sucai"].ToString().Split(new char[]
-                {
-                    '&'
-                });
-                string[] sucaiadds = equipinfo["sucaiadd"].ToString().Split(new char[]
-                {
-                    '&'
-                });
-                string[] sucainums = equipinfo["sucainum"].ToString().Split(new char[]
-                {
-                    '&'
-                });
-                string[] pros = equipinfo["pro"].ToString().Split(new char[]
-                {
-                    '&'
-                });
-                string[] proadds = equipinfo["proadd"].ToString().Split(new char[]
-                {
-                    '&'
-                });
+                string[] sucais = equipinfo["sucai"].ToString().Split('&');
+                string[] sucaiadds = equipinfo["sucaiadd"].ToString().Split('&');
+                string[] sucainums = equipinfo["sucainum"].ToString().Split('&');
+                string[] pros = equipinfo["pro"].ToString().Split('&');
+                string[] proadds = equipinfo["proadd"].ToString().Split('&');
                 for (int i = 0; i < sucais.Length; i++)
                 {
                     // Material cost is the base amount plus the per-level step times the level
