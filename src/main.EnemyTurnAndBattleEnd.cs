@@ -826,22 +826,8 @@ public partial class main : MonoBehaviour
                     {
                         this.savecj("cj9", 1);
                     }
-                    List<int> bossIds = new List<int>();
-                    bossIds.Add(48);
-                    bossIds.Add(50);
-                    bossIds.Add(74);
-                    bossIds.Add(71);
-                    bossIds.Add(75);
-                    bossIds.Add(77);
-                    bossIds.Add(181);
-                    bossIds.Add(182);
-                    bossIds.Add(183);
-                    bossIds.Add(184);
-                    bossIds.Add(187);
-                    bossIds.Add(189);
-                    bossIds.Add(190);
-                    bossIds.Add(191);
-                    bossIds.Add(192);
+                    List<int> bossIds = new List<int> { 48, 50, 74, 71, 75, 77, 181, 182, 183, 184,
+                        187, 189, 190, 191, 192 };
                     if (bossIds.Contains(int.Parse(id)))
                     {
                         this.savecj("cj11", 1);
@@ -850,34 +836,9 @@ public partial class main : MonoBehaviour
                     {
                         this.savecj("cj12", 1);
                     }
-                    List<int> eliteIds = new List<int>();
-                    eliteIds.Add(46);
-                    eliteIds.Add(47);
-                    eliteIds.Add(51);
-                    eliteIds.Add(52);
-                    eliteIds.Add(76);
-                    eliteIds.Add(88);
-                    eliteIds.Add(103);
-                    eliteIds.Add(119);
-                    eliteIds.Add(126);
-                    eliteIds.Add(127);
-                    eliteIds.Add(129);
-                    eliteIds.Add(133);
-                    eliteIds.Add(134);
-                    eliteIds.Add(139);
-                    eliteIds.Add(147);
-                    eliteIds.Add(150);
-                    eliteIds.Add(151);
-                    eliteIds.Add(154);
-                    eliteIds.Add(161);
-                    eliteIds.Add(172);
-                    eliteIds.Add(173);
-                    eliteIds.Add(176);
-                    eliteIds.Add(185);
-                    eliteIds.Add(186);
-                    eliteIds.Add(188);
-                    eliteIds.Add(195);
-                    eliteIds.Add(196);
+                    List<int> eliteIds = new List<int> { 46, 47, 51, 52, 76, 88, 103, 119, 126, 127,
+                        129, 133, 134, 139, 147, 150, 151, 154, 161, 172, 173, 176, 185, 186, 188,
+                        195, 196 };
                     if (eliteIds.Contains(int.Parse(id)))
                     {
                         this.savecj("cj13", 1);
